@@ -1,0 +1,6 @@
+public enum CURRENCY {
+    FREE,
+    BONES,
+    SKULLS,
+    MONEY,
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class ONGUIS : MonoBehaviour {
+	 
+	void awake()
+	{
+		DontDestroyOnLoad (gameObject);
+	}	
+	
+	void OnGUI()
+	{
+		if(GUI.Button(new Rect(0,0,200,200),"shoutscreen")){ 
+			
+			Application.CaptureScreenshot("Screenshot.png");
+			
+			AndroidJavaClass jo = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject joa = jo.GetStatic<AndroidJavaObject>("currentActivity");
+			joa.Call("ShareWeiBo",Application.persistentDataPath);
+			
+			
+		}
+	}
+}

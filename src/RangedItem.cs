@@ -1,0 +1,21 @@
+using UnityEngine;
+
+[System.Serializable]
+public class RangedItem {
+	public string itemName;
+    public string nameCN;
+	public bool itemOwned;
+	public bool itemUnlocked = true;
+	public string itemAnimName;
+	public string itemDescription;
+    public CURRENCY itemCurrency;
+	public int itemCost;
+	public int itemLevel;
+	public int itemContents;
+	public int itemCapacity;
+	public int[] itemUpgradeCost;
+	public int[] itemLevelDmg;
+	public int itemRefillQuantity;
+	public int itemRefillCost;
+    public string itemUID;
+}
