@@ -1,0 +1,2 @@
+public class PatrolMoveController : EnemyMoveController {
+}
