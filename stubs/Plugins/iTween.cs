@@ -69,7 +69,7 @@ public class iTween : MonoBehaviour {
 			}
 		} else if (method == "ShakePosition") {
 			Vector3 amount = new Vector3(Key("x"), Key("y"), Key("z")) * (1f - t);
-			transform.position = startPosition + new Vector3(Random.Range(-amount.x, amount.x), Random.Range(-amount.y, amount.y), Random.Range(-amount.z, amount.z));
+			transform.position = startPosition + new Vector3(UnityEngine.Random.Range(-amount.x, amount.x), UnityEngine.Random.Range(-amount.y, amount.y), UnityEngine.Random.Range(-amount.z, amount.z));
 		}
 		if (t < 1f)
 			return;
