@@ -203,8 +203,29 @@ namespace UnityEngine {
 			}
 			if (!c.go.activeInHierarchy) return;
 			c.awoken = true;
+			Deserialized(c);
 			Call(c, "Awake");
 			if (!(c is Behaviour) || ((Behaviour)c).enabled) Call(c, "OnEnable");
+		}
+
+		// as Unity's serializer leaves a scene object: no null arrays, lists, strings or serializable classes
+		static void Deserialized(object obj) {
+			foreach (FieldInfo f in Object.SerializedFields(obj.GetType())) {
+				Type t = f.FieldType;
+				object value = f.GetValue(obj);
+				if (value == null) {
+					if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+					else if (t == typeof(string)) value = "";
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || IsSerializable(t)) value = Activator.CreateInstance(t);
+					if (value != null) f.SetValue(obj, value);
+				}
+				if (value != null && IsSerializable(t)) Deserialized(value);
+				if (value is Array items && IsSerializable(t.GetElementType())) foreach (object item in items) if (item != null) Deserialized(item);
+			}
+		}
+
+		static bool IsSerializable(Type t) {
+			return t.IsClass && t.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
 		// calls a script method by name, as Unity does (private ones too); true when the component has it
