@@ -12,7 +12,7 @@ public class EnemyMoveController : MonoBehaviour {
 	public Vector3 movementDirection;
 
 	void FixedUpdate() {
-		currentSpeed = Mathf.MoveTowards(currentSpeed, moveSpeed, acceleration * Time.deltaTime);
+		currentSpeed = Mathf.Lerp(currentSpeed, moveSpeed, acceleration * Time.deltaTime);
 		Vector3 direction = target.position - transform.position;
 		if (grounded)
 			direction.y = 0;
