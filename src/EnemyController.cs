@@ -160,28 +160,28 @@ public class EnemyController : Enemy
         foreach (AnimationClip enterClip in enter)
         {
             characterAnimation[enterClip.name].layer = 2;
-            characterAnimation[enterClip.name].wrapMode = WrapMode.ClampForever;
+            characterAnimation[enterClip.name].wrapMode = WrapMode.Once;
             characterAnimation[enterClip.name].speed = enterAnimSpeed;
         }
         foreach (AnimationClip alertClip in alert)
         {
             characterAnimation[alertClip.name].layer = 2;
-            characterAnimation[alertClip.name].wrapMode = WrapMode.ClampForever;
+            characterAnimation[alertClip.name].wrapMode = WrapMode.Once;
         }
         foreach (AnimationClip attackClip in attack)
         {
             characterAnimation[attackClip.name].layer = 2;
-            characterAnimation[attackClip.name].wrapMode = WrapMode.ClampForever;
+            characterAnimation[attackClip.name].wrapMode = WrapMode.Once;
         }
         foreach (AnimationClip attackClip in attack2)
         {
             characterAnimation[attackClip.name].layer = 2;
-            characterAnimation[attackClip.name].wrapMode = WrapMode.ClampForever;
+            characterAnimation[attackClip.name].wrapMode = WrapMode.Once;
         }
         foreach (AnimationClip gethitClip in gethitFront)
         {
             characterAnimation[gethitClip.name].layer = 2;
-            characterAnimation[gethitClip.name].wrapMode = WrapMode.ClampForever;
+            characterAnimation[gethitClip.name].wrapMode = WrapMode.Once;
         }
         foreach (AnimationClip gethitClip in gethitBack)
         {
@@ -191,7 +191,7 @@ public class EnemyController : Enemy
         foreach (AnimationClip deathClip in deathFront)
         {
             characterAnimation[deathClip.name].layer = 2;
-            characterAnimation[deathClip.name].wrapMode = WrapMode.ClampForever;
+            characterAnimation[deathClip.name].wrapMode = WrapMode.Once;
         }
         foreach (AnimationClip deathClip in deathBack)
         {

@@ -71,7 +71,7 @@ namespace UnityEngine {
 		}
 
 		public bool isPlaying { get { return States.Values.Any(s => s.playing); } }
-		public bool IsPlaying(string name) { return States.TryGetValue(name, out AnimationState s) && s.playing; }
+		public bool IsPlaying(string name) { return name != null && States.TryGetValue(name, out AnimationState s) && s.playing; }
 
 		public bool Play() { return defaultClip != null && Play(defaultClip.name); }
 		public bool Play(string animation) {

@@ -5,8 +5,8 @@ using Xunit;
 using S = Enemy.State;
 
 public class EnemyTests {
-	GameObject player, bone, boom;
-	HealthController playerHealth;
+	public GameObject player, bone, boom;
+	public HealthController playerHealth;
 
 	static AnimationClip[] A(params string[] names) { return names.Select(n => new AnimationClip(n, 1)).ToArray(); }
 
@@ -27,7 +27,7 @@ public class EnemyTests {
 	}
 
 	// what a level holds around its enemies: ground, GameManager, dialog box, the player, item and explosion prefabs
-	void Level(float playerZ) {
+	public void Level(float playerZ) {
 		Obj("Ground", new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>().size = new Vector3(300, 1, 300);
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("DialogBox").AddComponent<DialogBox>().text = new GameObject("Text").AddComponent<SpriteText>();
@@ -61,7 +61,7 @@ public class EnemyTests {
 		return h.AddComponent<EnemyHitbox>();
 	}
 
-	EnemyController Zombie(GameObject g, float z) {
+	public EnemyController Zombie(GameObject g, float z) {
 		EnemyController e = Body(g, z).AddComponent<EnemyController>();
 		e.myRenderer = g.renderer;
 		e.idle = A("idle");
@@ -73,6 +73,7 @@ public class EnemyTests {
 		e.attackHitbox = new[] { Hitbox(g) };
 		e.items = new[] { bone };
 		e.points = 10;
+		e.moveSpeed = 4;
 		return e;
 	}
 
@@ -87,13 +88,12 @@ public class EnemyTests {
 		player.transform.position = new Vector3(0, 1, 12);
 		Assert.True(Until(() => z.state == S.ALERT));
 		Assert.True(Until(() => z.state == S.CHASE));
-		Assert.True(Until(() => playerHealth.health < 100));
-		Assert.True(z.transform.position.z < 17);
-		Until(() => z.state == S.IDLE);
 		Hit(z, 10);
 		EngineHost.Step();
 		Assert.Equal(S.GETHIT, z.state);
-		Assert.True(Until(() => z.state == S.CHASE));
+		Assert.True(Until(() => z.state == S.CHASE, 1.1f));
+		Assert.True(Until(() => playerHealth.health < 100));
+		Assert.True(z.transform.position.z < 17);
 		Hit(z, 1000);
 		EngineHost.Step();
 		Assert.Equal(S.DEATH, z.state);
@@ -123,15 +123,15 @@ public class EnemyTests {
 		EnemyController z = GameObject.Find("Zombie(Clone)").GetComponent<EnemyController>();
 		EngineHost.Run(1);
 		Assert.Equal(S.CHASE, z.state);
-		Assert.Equal(2, z.moveSpeed);
+		Assert.Equal(8, z.moveSpeed);
 		Assert.Equal(1.5f, z.transform.localScale.x);
 		Assert.True(z.transform.position.z < 49);
 		gen.EnableGenerators(false);
 		gen.KillEnemies();
 		EngineHost.Step();
 		Assert.Equal(S.DEATH, z.state);
-		EngineHost.Run(2);
-		Assert.Single(UnityEngine.Object.FindSceneObjectsOfType(typeof(EnemyController)));
+		EngineHost.Run(3);
+		Assert.Empty(UnityEngine.Object.FindSceneObjectsOfType(typeof(EnemyController)));
 		Assert.Empty(EngineHost.Errors);
 	}
 
