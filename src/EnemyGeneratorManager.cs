@@ -45,14 +45,8 @@ public class EnemyGeneratorManager : MonoBehaviour {
 	}
 
 	public void KillEnemies() {
-		foreach (Enemy enemy in spawnedEnemies) {
-			if (enemy != null) {
-				Ray ray = new Ray(enemy.transform.position, Vector3.forward);
-				RaycastHit hit = new RaycastHit();
-				hit.point = enemy.transform.position;
-				enemy.SendMessage("OnHit", new RayAndHit(ray, hit, 1000000, 0), SendMessageOptions.DontRequireReceiver);
-			}
-		}
+		foreach (Enemy enemy in spawnedEnemies)
+			enemy.stateNext = Enemy.State.DEATH;
 		spawnedEnemies.Clear();
 	}
 }

@@ -12,6 +12,8 @@ public class EnemyMoveController : MonoBehaviour {
 	public Vector3 movementDirection;
 
 	void FixedUpdate() {
+		if (target == null)
+			return;
 		currentSpeed = Mathf.Lerp(currentSpeed, moveSpeed, acceleration * Time.deltaTime);
 		Vector3 direction = target.position - transform.position;
 		if (grounded)

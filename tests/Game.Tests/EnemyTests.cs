@@ -8,7 +8,7 @@ public class EnemyTests {
 	public GameObject player, bone, boom;
 	public HealthController playerHealth;
 
-	static AnimationClip[] A(params string[] names) { return names.Select(n => new AnimationClip(n, 1)).ToArray(); }
+	public static AnimationClip[] A(params string[] names) { return names.Select(n => new AnimationClip(n, 1)).ToArray(); }
 
 	static GameObject Obj(string name, Vector3 pos, Transform parent = null) {
 		GameObject g = new GameObject(name);
@@ -42,7 +42,7 @@ public class EnemyTests {
 	}
 
 	// an enemy's body: collider, rigidbody, health, animation, renderer
-	static GameObject Body(GameObject g, float z) {
+	public static GameObject Body(GameObject g, float z) {
 		g.transform.position = new Vector3(0, 1, z);
 		g.AddComponent<CapsuleCollider>();
 		g.AddComponent<Rigidbody>();
@@ -53,7 +53,7 @@ public class EnemyTests {
 	}
 
 	// a trigger in front of the enemy that hits the player inside it
-	static EnemyHitbox Hitbox(GameObject g) {
+	public static EnemyHitbox Hitbox(GameObject g) {
 		GameObject h = Obj("Hitbox", g.transform.position + new Vector3(0, 0, 1.5f), g.transform);
 		BoxCollider box = h.AddComponent<BoxCollider>();
 		box.size = new Vector3(2, 2, 4);
@@ -209,13 +209,14 @@ public class EnemyTests {
 			d.deathFront = A("die");
 			d.attackHitbox = new[] { Hitbox(g) };
 			d.attackJump = 0.3f;
+			d.moveSpeed = 6;
 			d.items = new[] { bone };
 		});
 		EngineHost.Run(1);
 		Assert.NotNull(d.GetComponent<SimpleMoveController>());
 		Assert.Equal(S.ENTER, d.state);
 		Assert.False(d.myRenderer.enabled);
-		player.transform.position = new Vector3(0, 1, 20);
+		player.transform.position = new Vector3(0, 1, 32);
 		Assert.True(Until(() => d.myRenderer.enabled));
 		Assert.True(Until(() => d.state == S.CHASE));
 		Assert.True(Until(() => d.state == S.ATTACK));
@@ -230,6 +231,85 @@ public class EnemyTests {
 		Assert.Equal(S.DEATH, d.state);
 		Assert.NotNull(GameObject.Find("Bone(Clone)"));
 		Assert.True(Until(() => d == null, 3));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	// a boss and what its level holds: camera, scene manager with the music, generators, the zones the win unlocks
+	public BossController Boss(BossController.BossType type, float z) {
+		GameObject g = Body(new GameObject(type.ToString()), z);
+		BossController b = g.AddComponent<BossController>();
+		b.bossType = type;
+		b.stateNext = S.HIDDEN;
+		b.points = 100;
+		b.deathAnimSpeed = 1;
+		b.enterAnims = A("roar", "pose");
+		b.prepareAnims = A("flex");
+		b.idleAnims = A("idle");
+		b.attackType1Anims = A("punch");
+		b.attackType2Anims = A("swipe");
+		b.attackType3Anims = A("stomp");
+		b.gethitAnims = A("ouch");
+		b.deathAnims = A("fall");
+		new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
+		SceneManager sm = new GameObject("SceneManager").AddComponent<SceneManager>();
+		sm.enabled = false;
+		sm.gameplayMusic = new AudioClip(60);
+		player.AddComponent<PlayerController>().enabled = false;
+		EnemyGeneratorManager gen = new GameObject("Generators").AddComponent<EnemyGeneratorManager>();
+		gen.enemyPrefabs = new[] { Zombie(EngineHost.Prefab("Zombie"), 0).gameObject };
+		gen.spawnPoints = new[] { Obj("Spawn", new Vector3(30, 1, 30)).transform };
+		gen.spawnDelay = 2;
+		GameManager.Instance.mapItems = new[] { new MapItem { itemName = "boss", itemsUnlocked = new[] { "zone b" } }, new MapItem { itemName = "zone b", itemUnlocked = false } };
+		EngineHost.RegisterLevel(2, "market", () => { });
+		return b;
+	}
+
+	[Fact]
+	public void EdgarEntersPreparesInvincibleDashesStompsTakesHitsDiesAndTheMarketLoads() {
+		EngineHost.Reset();
+		BossController b = null;
+		EngineHost.BuildScene(() => {
+			Level(0);
+			b = Boss(BossController.BossType.EDGAR, 40);
+			b.gameObject.AddComponent<EnemyMoveController>();
+			b.moveSpeed = 5;
+			b.runAnims = A("run");
+			b.stompHitbox = Hitbox(b.gameObject).transform;
+		});
+		EngineHost.Step();
+		Assert.Equal(S.HIDDEN, b.state);
+		Assert.False(b.renderer.enabled);
+		b.stateNext = S.ENTER;
+		EngineHost.Step();
+		Assert.True(b.renderer.enabled);
+		Assert.Equal(DialogData.dialogEdgarEnterMsg, DialogBox.Instance.text.Text);
+		Assert.Contains(SceneManager.Instance.gameplayMusic, EngineHost.Played);
+		Hit(b, 1000);
+		Assert.True(Until(() => b.state == S.PREPARE));
+		Hit(b, 1000);
+		Assert.True(Until(() => b.state == S.IDLE));
+		Assert.Equal(100, b.GetComponent<HealthController>().health);
+		Assert.False(DialogBox.Instance.isActive);
+		Assert.Equal("Enemy", b.tag);
+		Assert.True(EnemyGeneratorManager.Instance.generatorsEnabled);
+		Assert.True(Until(() => b.state == S.DASH, 12));
+		Assert.True(Until(() => b.state == S.STOMP));
+		Assert.True(Until(() => playerHealth.health < 100, 3));
+		player.transform.position = new Vector3(0, 1, b.transform.position.z - 12);
+		Assert.True(Until(() => b.state == S.IDLE));
+		Hit(b, 10);
+		EngineHost.Step();
+		Assert.Equal(S.GETHIT, b.state);
+		EnemyController minion = GameObject.Find("Zombie(Clone)").GetComponent<EnemyController>();
+		Hit(b, 1000);
+		EngineHost.Step();
+		Assert.Equal(S.DEATH, b.state);
+		Assert.Equal(100, GameManager.Instance.points);
+		Assert.False(EnemyGeneratorManager.Instance.generatorsEnabled);
+		Assert.Equal(S.DEATH, minion.state);
+		Assert.Equal(DialogData.dialogEdgarDeathMsg, DialogBox.Instance.text.Text);
+		Assert.True(Until(() => EngineHost.LoadedLevelName == "market", 4));
+		Assert.Equal(1, PlayerPrefs.GetInt("zone b.unlocked", 0));
 		Assert.Empty(EngineHost.Errors);
 	}
 }
