@@ -21,14 +21,14 @@ public class EnemyMoveController : MonoBehaviour {
 		transform.LookAt(new Vector3(target.position.x, transform.position.y, target.position.z));
 		if (strafeEnabled)
 			direction = Vector3.Cross(Vector3.up, direction);
-		movementDirection = direction.normalized * currentSpeed;
+		movementDirection = direction.normalized;
 		if (rigidbody != null) {
-			Vector3 velocity = movementDirection;
+			Vector3 velocity = movementDirection * currentSpeed;
 			if (grounded)
 				velocity.y = rigidbody.velocity.y;
 			rigidbody.velocity = velocity;
 		} else {
-			transform.position += movementDirection * Time.deltaTime;
+			transform.position += movementDirection * currentSpeed * Time.deltaTime;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using S = Enemy.State;
@@ -100,6 +101,33 @@ public class EnemyTests {
 		Assert.Equal(10, GameManager.Instance.points);
 		Assert.NotNull(GameObject.Find("Bone(Clone)"));
 		Assert.True(Until(() => z == null, 3));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void GunnerZombieShootsThePlayerInRange() {
+		EngineHost.Reset();
+		EnemyController z = null;
+		RangedWeapon gun = null;
+		EngineHost.BuildScene(() => {
+			Level(0);
+			SceneManager sm = new GameObject("SceneManager").AddComponent<SceneManager>();
+			sm.enabled = false;
+			sm.weaponCount = sm.gameObject.AddComponent<SpriteText>();
+			z = Zombie(new GameObject("Gunner"), 9);
+			z.alert = new AnimationClip[0];
+			z.attackRange = 10;
+			z.gun = gun = Obj("Gun", new Vector3(0, 1.5f, 9), z.transform).AddComponent<RangedWeapon>();
+			gun.fxObject = Obj("Muzzle", new Vector3(0, 1.5f, 8), gun.transform).transform;
+			GameObject bullet = EngineHost.Prefab("Bullet");
+			bullet.AddComponent<Projectile>();
+			typeof(RangedWeapon).GetField("projectile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gun, bullet);
+			new GameObject("WeaponManager").AddComponent<WeaponManager>().activeWeapon = gun;
+		});
+		Assert.True(Until(() => GameObject.Find("Bullet(Clone)") != null));
+		Assert.Equal(S.ATTACK, z.state);
+		Assert.Equal(z.gameObject, GameObject.Find("Bullet(Clone)").GetComponent<Projectile>().Owner);
+		Assert.Equal(99, gun.contents);
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -256,7 +284,7 @@ public class EnemyTests {
 		sm.gameplayMusic = new AudioClip(60);
 		player.AddComponent<PlayerController>().enabled = false;
 		EnemyGeneratorManager gen = new GameObject("Generators").AddComponent<EnemyGeneratorManager>();
-		gen.enemyPrefabs = new[] { Zombie(EngineHost.Prefab("Zombie"), 0).gameObject };
+		gen.enemyPrefabs = new[] { Zombie(EngineHost.Prefab("Walker"), 0).gameObject };
 		gen.spawnPoints = new[] { Obj("Spawn", new Vector3(30, 1, 30)).transform };
 		gen.spawnDelay = 2;
 		GameManager.Instance.mapItems = new[] { new MapItem { itemName = "boss", itemsUnlocked = new[] { "zone b" } }, new MapItem { itemName = "zone b", itemUnlocked = false } };
@@ -300,7 +328,7 @@ public class EnemyTests {
 		Hit(b, 10);
 		EngineHost.Step();
 		Assert.Equal(S.GETHIT, b.state);
-		EnemyController minion = GameObject.Find("Zombie(Clone)").GetComponent<EnemyController>();
+		EnemyController minion = GameObject.Find("Walker(Clone)").GetComponent<EnemyController>();
 		Hit(b, 1000);
 		EngineHost.Step();
 		Assert.Equal(S.DEATH, b.state);
@@ -310,6 +338,65 @@ public class EnemyTests {
 		Assert.Equal(DialogData.dialogEdgarDeathMsg, DialogBox.Instance.text.Text);
 		Assert.True(Until(() => EngineHost.LoadedLevelName == "market", 4));
 		Assert.Equal(1, PlayerPrefs.GetInt("zone b.unlocked", 0));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	// a hidden boss told to enter, as the tiny boss's retreat does, until it has prepared
+	static void Enter(BossController b) {
+		EngineHost.Step();
+		b.stateNext = S.ENTER;
+		Assert.True(Until(() => b.state == S.IDLE));
+	}
+
+	[Fact]
+	public void NiklasStaysPutGrowsAttacksAndShrinksHisTentaclesAndCallsMinions() {
+		EngineHost.Reset();
+		BossController b = null;
+		EngineHost.BuildScene(() => {
+			Level(0);
+			b = Boss(BossController.BossType.NIKLAS, 15);
+			b.tentacles = new[] { 3, -3 }.Select(x => Obj("Tentacle", new Vector3(x, 0, 15)).AddComponent<NiklasTentacle>()).ToArray();
+			foreach (NiklasTentacle t in b.tentacles) {
+				t.gameObject.AddComponent<Animation>();
+				t.stateAnims = A("down", "grow", "shrink", "attack", "attack1", "attack2", "attack3");
+			}
+			b.minion = Zombie(EngineHost.Prefab("Zombie"), 0).gameObject;
+			b.minionPoint = Obj("Pit", new Vector3(0, 1, 20)).transform;
+			b.minionMax = 2;
+		});
+		Animation tentacle = b.tentacles[1].animation;
+		EngineHost.Step();
+		b.stateNext = S.ENTER;
+		Assert.True(Until(() => tentacle.IsPlaying("grow")));
+		Assert.True(Until(() => tentacle.IsPlaying("attack1"), 15));
+		Assert.Equal(new Vector3(0, 1, 15), b.transform.position);
+		Assert.Equal(2, GameObject.FindGameObjectsWithTag("Enemy").Count(g => g.name == "Zombie(Clone)"));
+		Until(() => b.state == S.IDLE);
+		Hit(b, 1000);
+		EngineHost.Step();
+		Assert.True(tentacle.IsPlaying("shrink"));
+		Assert.Equal(DialogData.dialogNIklasDeathMsg, DialogBox.Instance.text.Text);
+		Assert.True(Until(() => GameObject.Find("Zombie(Clone)") == null, 3));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void CayhilleFiresAtAFarPlayerAndSummonsFlyingMinions() {
+		EngineHost.Reset();
+		BossController b = null;
+		EngineHost.BuildScene(() => {
+			Level(0);
+			b = Boss(BossController.BossType.CAYHILLE, 25);
+			b.projectile = EngineHost.Prefab("Fireball");
+			b.projectile.AddComponent<Projectile>();
+			b.firePoint = b.minionPoint = Obj("Hand", new Vector3(0, 3, 24), b.transform).transform;
+			b.minion = Zombie(EngineHost.Prefab("Zombie"), 0).gameObject;
+		});
+		Enter(b);
+		Assert.True(Until(() => GameObject.Find("Fireball(Clone)") != null, 30));
+		Assert.Equal(b.gameObject, GameObject.Find("Fireball(Clone)").GetComponent<Projectile>().Owner);
+		Assert.True(Until(() => GameObject.Find("Zombie(Clone)") != null, 30));
+		Assert.False(GameObject.Find("Zombie(Clone)").GetComponent<EnemyMoveController>().grounded);
 		Assert.Empty(EngineHost.Errors);
 	}
 }
