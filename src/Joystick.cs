@@ -28,8 +28,8 @@ public class Joystick : MonoBehaviour
 			}
 			else
 			{
-				axisX = Mathf.Clamp((touch.position.x - area.center.x) / (area.width / 2f), -1f, 1f);
-				axisY = Mathf.Clamp((touch.position.y - area.center.y) / (area.height / 2f), -1f, 1f);
+				axisX = Mathf.Clamp((touch.position.x - area.x) / area.width * 2f - 1f, -1f, 1f);
+				axisY = Mathf.Clamp((touch.position.y - area.y) / area.height * 2f - 1f, -1f, 1f);
 			}
 		}
 	}

@@ -150,7 +150,7 @@ namespace UnityEngine {
 			isGrounded = (flags & CollisionFlags.Below) != 0;
 			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (Collider hit in hits.Distinct()) {
-				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = hit, controller = this, moveDirection = wanted.normalized }, SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = hit, controller = this, moveDirection = (flags & CollisionFlags.Sides) != 0 ? new Vector3(wanted.x, 0, wanted.z).normalized : wanted.normalized }, SendMessageOptions.DontRequireReceiver);
 			}
 			return flags;
 		}
