@@ -67,6 +67,7 @@ public class SceneManager : MonoBehaviour
 	{
 		revivePrompt.SetActiveRecursively(false);
 		PlayerController.Instance.SendMessage("OnEndGame");
+		WeaponManager.Instance.enabled = false; // its OnDisable stores the weapons before the save
 		GameManager.Instance.SaveGame();
 		Application.LoadLevel("market");
 	}
