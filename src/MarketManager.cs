@@ -27,6 +27,8 @@ public class MarketManager : MonoBehaviour {
 		foreach (UIButton tab in tabButtons) {
 			tab.SetValueChangedDelegate(OnTabButton);
 		}
+		// zones unlocked since the scene was made show unlocked
+		scrollBoxMap.BroadcastMessage("OnEquipChanged", null, SendMessageOptions.DontRequireReceiver);
 		ShowCategory(category);
 	}
 

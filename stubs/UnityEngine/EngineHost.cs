@@ -35,7 +35,7 @@ namespace UnityEngine {
 		public static string LoadedLevelName;
 
 		public static void Reset() {
-			foreach (GameObject go in objects) go.destroyed = true;
+			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); touches.Clear();
 			resources.Clear(); levels.Clear(); Errors.Clear(); Drawn.Clear(); Played.Clear(); AndroidCalls.Clear();
 			Physics.pairs.Clear();
