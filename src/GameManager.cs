@@ -15,12 +15,12 @@ public class GameManager : MonoBehaviour {
 	public int mapItemSelected, missionNumberSelected;
 	public string characterName = "max", specialName = "", meleeName = "tire iron", rangedName = "pistol";
 
-	public CharacterItem[] characterItems = new CharacterItem[0];
-	public MeleeItem[] meleeItems = new MeleeItem[0];
-	public RangedItem[] rangedItems = new RangedItem[0];
-	public MapItem[] mapItems = new MapItem[0];
-	public BoneItem[] boneItems = new BoneItem[0];
-	public PackItem[] packItems = new PackItem[0];
+	public CharacterItem[] characterItems;
+	public MeleeItem[] meleeItems;
+	public RangedItem[] rangedItems;
+	public MapItem[] mapItems;
+	public BoneItem[] boneItems;
+	public PackItem[] packItems;
 
 	public static GameManager Instance {
 		get {

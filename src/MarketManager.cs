@@ -40,7 +40,7 @@ public class MarketManager : MonoBehaviour {
 		category = c;
 		GameObject[] scrollBoxes = { scrollBoxCharacters, scrollBoxMelee, scrollBoxRanged, scrollBoxBones, scrollBoxMap };
 		for (int i = 0; i < scrollBoxes.Length; i++) {
-			scrollBoxes[i].SetActiveRecursively(i == (int)c);
+			scrollBoxes[i].active = (i == (int)c);
 		}
 	}
 

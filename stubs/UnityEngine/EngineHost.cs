@@ -50,7 +50,8 @@ namespace UnityEngine {
 			pending = new List<Component>();
 			List<Component> made = pending;
 			try { build(); } finally { pending = outer; }
-			foreach (Component c in made) { c.pendingAwake = false; Wake(c); }
+			foreach (Component c in made) { c.pendingAwake = false; c.deserialized = true; Deserialized(c); }
+			foreach (Component c in made) Wake(c);
 		}
 
 		public static GameObject Prefab(string name) {
@@ -203,7 +204,7 @@ namespace UnityEngine {
 			}
 			if (!c.go.activeInHierarchy) return;
 			c.awoken = true;
-			Deserialized(c);
+			if (!c.deserialized) { c.deserialized = true; Deserialized(c); }
 			Call(c, "Awake");
 			if (!(c is Behaviour) || ((Behaviour)c).enabled) Call(c, "OnEnable");
 		}

@@ -123,7 +123,7 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		internal GameObject go;
-		internal bool awoken, started, pendingAwake;
+		internal bool awoken, started, pendingAwake, deserialized;
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }

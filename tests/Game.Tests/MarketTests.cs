@@ -47,11 +47,11 @@ public class MarketTests {
 				new CharacterItem { itemName = "shelly", nameCN = "夏 莉", itemCurrency = CURRENCY.BONES, itemCost = 500, itemContents = 120, itemCapacity = 120, itemLevelDmg = A(15), itemSpecialName = "katana" },
 				new CharacterItem { itemName = "devil max", itemLevelDmg = A(99) } };
 			gm.meleeItems = new[] {
-				new MeleeItem { itemName = "tire iron", itemOwned = true, itemContents = 50, itemCapacity = 100, itemLevelDmg = A(5), itemRefillQuantity = 30, itemRefillCost = 20 },
-				new MeleeItem { itemName = "shovel", itemCurrency = CURRENCY.BONES, itemCost = 200, itemCapacity = 100, itemLevelDmg = A(8) } };
+				new MeleeItem { itemName = "tire iron", itemOwned = true, itemContents = 50, itemCapacity = 100, itemLevelDmg = A(5), itemUpgradeCost = A(0), itemRefillQuantity = 30, itemRefillCost = 20 },
+				new MeleeItem { itemName = "shovel", itemCurrency = CURRENCY.BONES, itemCost = 200, itemCapacity = 100, itemLevelDmg = A(8), itemUpgradeCost = A(0) } };
 			gm.rangedItems = new[] {
-				new RangedItem { itemName = "pistol", itemOwned = true, itemContents = 10, itemCapacity = 30, itemLevelDmg = A(3), itemRefillQuantity = 10, itemRefillCost = 5 },
-				new RangedItem { itemName = "shotgun", itemCurrency = CURRENCY.BONES, itemCost = 300, itemCapacity = 8, itemLevelDmg = A(6) } };
+				new RangedItem { itemName = "pistol", itemOwned = true, itemContents = 10, itemCapacity = 30, itemLevelDmg = A(3), itemUpgradeCost = A(0), itemRefillQuantity = 10, itemRefillCost = 5 },
+				new RangedItem { itemName = "shotgun", itemCurrency = CURRENCY.BONES, itemCost = 300, itemCapacity = 8, itemLevelDmg = A(6), itemUpgradeCost = A(0) } };
 			gm.mapItems = new[] {
 				new MapItem { itemName = "zone a", itemLevel = 2, itemSceneName = "zoneA" },
 				new MapItem { itemName = "zone b", itemUnlocked = false, itemLevel = 1, itemSceneName = "zoneB" },
@@ -91,6 +91,7 @@ public class MarketTests {
 
 	void Market(Cat category) {
 		EngineHost.Reset();
+		GameManager.ifshow = false;
 		BuildGameManager();
 		EngineHost.BuildScene(BuildMarket);
 		EngineHost.Step();
@@ -143,6 +144,7 @@ public class MarketTests {
 		gm.GetCharacterItem("shelly").itemContents = 42;
 		EngineHost.Step();
 		Assert.Equal("生命值: 42/120", shelly.hpText.Text);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -163,6 +165,7 @@ public class MarketTests {
 		Assert.Equal(2, ev.itemCapacity);
 		Assert.Equal("骨头", ev.characterText.Text);
 		Assert.Equal("money", ev.costIcon.AnimName);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -178,6 +181,7 @@ public class MarketTests {
 		Assert.Equal(3, gm.skullsCount);
 		Assert.True(gm.ItemOwned("shotgun"));
 		Assert.True(gm.ItemUnlocked("zone b"));
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -196,6 +200,7 @@ public class MarketTests {
 
 		Assert.False(mm.BuyItem("shelly", CURRENCY.MONEY, 6));
 		Assert.False(gm.ItemOwned("shelly"));
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -221,6 +226,7 @@ public class MarketTests {
 		zoneB.expandButton.Tap();
 		Assert.True(mv.gameObject.active);
 		Assert.Equal("zone b", mv.itemName);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -252,6 +258,7 @@ public class MarketTests {
 		Assert.Equal("zoneA", EngineHost.LoadedLevelName);
 		Assert.True(gm.startedGameplay);
 		Assert.Equal(gm, GameManager.Instance);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -279,6 +286,7 @@ public class MarketTests {
 		ev.equipButton.Tap();
 		Assert.Equal("tire iron", gm.meleeName);
 		Assert.Equal("Equipped", ev.statusOverlay.AnimName);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -301,6 +309,7 @@ public class MarketTests {
 		Assert.Equal("伤害: 20", ev.dmgText.Text);
 		Assert.False(ev.upgradeButton.gameObject.active);
 		Assert.Equal("伤害:20", max.dmgText.Text);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -337,6 +346,7 @@ public class MarketTests {
 		T w = new GameObject(name).AddComponent<T>();
 		w.transform.parent = parent;
 		return w;
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -379,6 +389,7 @@ public class MarketTests {
 		weapons[0].contents = 4;
 		manager.enabled = false;
 		Assert.Equal(4, gm.GetRangedItem("pistol").itemContents);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -402,6 +413,7 @@ public class MarketTests {
 		Assert.Equal("shovel", gm.meleeName);
 		Assert.Equal("pistol", gm.rangedName);
 		Assert.Equal(1, gm.GetMeleeItem("tire iron").itemLevel);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -421,5 +433,6 @@ public class MarketTests {
 		Assert.Equal(1, Object.FindSceneObjectsOfType(typeof(GameManager)).Length);
 		Tab(Cat.MAP);
 		Assert.False(zoneB.itemLock.gameObject.active);
+		Assert.Empty(EngineHost.Errors);
 	}
 }
