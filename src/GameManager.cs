@@ -13,7 +13,7 @@ public class GameManager : MonoBehaviour {
 	public int bonesCount, skullsCount, points, shotsFired, shotsHit;
 	public float health;
 	public int mapItemSelected, missionNumberSelected;
-	public string characterName = "max", specialName = "", meleeName = "tire iron", rangedName = "pistol";
+	public string characterName = "max", specialName, meleeName = "tire iron", rangedName = "pistol";
 
 	public CharacterItem[] characterItems;
 	public MeleeItem[] meleeItems;
