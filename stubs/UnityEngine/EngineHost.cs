@@ -35,7 +35,7 @@ namespace UnityEngine {
 		public static string LoadedLevelName;
 
 		public static void Reset() {
-			foreach (GameObject go in objects) go.destroyed = true;
+			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); touches.Clear();
 			resources.Clear(); levels.Clear(); Errors.Clear(); Drawn.Clear(); Played.Clear(); AndroidCalls.Clear();
 			Physics.pairs.Clear();
@@ -50,7 +50,8 @@ namespace UnityEngine {
 			pending = new List<Component>();
 			List<Component> made = pending;
 			try { build(); } finally { pending = outer; }
-			foreach (Component c in made) { c.pendingAwake = false; Wake(c); }
+			foreach (Component c in made) { c.pendingAwake = false; c.deserialized = true; Deserialized(c); }
+			foreach (Component c in made) Wake(c);
 		}
 
 		public static GameObject Prefab(string name) {
@@ -203,8 +204,29 @@ namespace UnityEngine {
 			}
 			if (!c.go.activeInHierarchy) return;
 			c.awoken = true;
+			if (!c.deserialized) { c.deserialized = true; Deserialized(c); }
 			Call(c, "Awake");
 			if (!(c is Behaviour) || ((Behaviour)c).enabled) Call(c, "OnEnable");
+		}
+
+		// as Unity's serializer leaves a scene object: no null arrays, lists, strings or serializable classes
+		static void Deserialized(object obj) {
+			foreach (FieldInfo f in Object.SerializedFields(obj.GetType())) {
+				Type t = f.FieldType;
+				object value = f.GetValue(obj);
+				if (value == null) {
+					if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+					else if (t == typeof(string)) value = "";
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || IsSerializable(t)) value = Activator.CreateInstance(t);
+					if (value != null) f.SetValue(obj, value);
+				}
+				if (value != null && IsSerializable(t)) Deserialized(value);
+				if (value is Array items && IsSerializable(t.GetElementType())) foreach (object item in items) if (item != null) Deserialized(item);
+			}
+		}
+
+		static bool IsSerializable(Type t) {
+			return t.IsClass && t.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
 		// calls a script method by name, as Unity does (private ones too); true when the component has it
