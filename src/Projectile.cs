@@ -12,7 +12,6 @@ public class Projectile : MonoBehaviour
 
 	public GameObject Owner
 	{
-		get { return owner; }
 		set { owner = value; }
 	}
 

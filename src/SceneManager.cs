@@ -48,7 +48,8 @@ public class SceneManager : MonoBehaviour
 		AudioManager.Instance.PlaySnd(gameplayMusic, true);
 	}
 
-	// Called on the player's death: offers the revive prompt, with the game's input blocked meanwhile.
+	// Called on the player's death: offers the revive prompt. The game's input stays blocked meanwhile,
+	// EZ GUI's is opened again so that the prompt's buttons can be tapped.
 	public void Resurrect()
 	{
 		blockInput = true;
@@ -65,7 +66,6 @@ public class SceneManager : MonoBehaviour
 
 	void OnEndGameButton(IUIObject obj)
 	{
-		revivePrompt.SetActiveRecursively(false);
 		PlayerController.Instance.SendMessage("OnEndGame");
 		WeaponManager.Instance.enabled = false; // its OnDisable stores the weapons before the save
 		GameManager.Instance.SaveGame();
