@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ONGUIS : MonoBehaviour {
 	 
-	void awake()
+	void Awake()
 	{
 		DontDestroyOnLoad (gameObject);
 	}	
