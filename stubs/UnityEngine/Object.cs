@@ -291,6 +291,7 @@ namespace UnityEngine {
 		public Transform parent {
 			get { return parentTransform; }
 			set {
+				for (Transform t = value; t != null; t = t.parentTransform) if (t == this) return; // Unity refuses a parent inside its own subtree
 				Vector3 p = position; Quaternion r = rotation;
 				SetParentLocal(value);
 				position = p; rotation = r;
