@@ -27,6 +27,8 @@ public class MarketManager : MonoBehaviour {
 		foreach (UIButton tab in tabButtons) {
 			tab.SetValueChangedDelegate(OnTabButton);
 		}
+		// zones unlocked since the scene was made show unlocked
+		scrollBoxMap.BroadcastMessage("OnEquipChanged", null, SendMessageOptions.DontRequireReceiver);
 		ShowCategory(category);
 	}
 
@@ -38,7 +40,7 @@ public class MarketManager : MonoBehaviour {
 		category = c;
 		GameObject[] scrollBoxes = { scrollBoxCharacters, scrollBoxMelee, scrollBoxRanged, scrollBoxBones, scrollBoxMap };
 		for (int i = 0; i < scrollBoxes.Length; i++) {
-			scrollBoxes[i].SetActiveRecursively(i == (int)c);
+			scrollBoxes[i].active = (i == (int)c);
 		}
 	}
 
