@@ -47,6 +47,7 @@ public class CoreTests {
 		EngineHost.Run(0.2f);
 		Assert.True(loaded);
 		Assert.Equal(1, EngineHost.LoadedLevel);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -64,6 +65,7 @@ public class CoreTests {
 		Assert.False(EngineHost.QuitRequested);
 		EngineHost.Run(0.5f);
 		Assert.True(EngineHost.QuitRequested);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -79,6 +81,7 @@ public class CoreTests {
 		var drawn = EngineHost.Drawn.Single();
 		Assert.Same(tex, drawn.Value);
 		Assert.Equal(new Rect(384, 42, 184, 64), drawn.Key);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -95,6 +98,7 @@ public class CoreTests {
 		EngineHost.Step();
 		Assert.Equal(new[] { "ShareWeiBo(" + Application.persistentDataPath + ")" }, EngineHost.AndroidCalls);
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "Screenshot.png")));
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -124,6 +128,7 @@ public class CoreTests {
 		Assert.True(far == null);
 		Assert.NotNull(GameObject.Find("Expire(Clone)"));
 		Assert.Equal(3, player.bones);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	static Bone NewBone(Vector3 at, AudioClip pickup, GameObject expire) {
@@ -175,6 +180,7 @@ public class CoreTests {
 		Assert.Same(boom, sound.clip);
 		EngineHost.Run(0.6f);
 		Assert.True(sound == null);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	static HealthController Target(Vector3 at) {
@@ -215,6 +221,7 @@ public class CoreTests {
 		Assert.Same(hit, health.GetComponent<Catcher>().got);
 		Assert.Equal(2, health.GetComponent<Catcher>().hits);
 		Assert.False(bar.gameObject.active);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -235,6 +242,7 @@ public class CoreTests {
 		Assert.True(speeds.Count >= 2);
 		Assert.All(speeds, s => Assert.InRange(s, 0.25f, 2f));
 		Assert.Equal(WrapMode.Once, anim["flap"].wrapMode);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -257,6 +265,7 @@ public class CoreTests {
 		Assert.InRange(look.material.color.a, 0.3f, 0.7f);
 		EngineHost.Run(0.6f);
 		Assert.True(faded == null);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	static DestroyWhenDone Clip(string name) {
@@ -287,6 +296,7 @@ public class CoreTests {
 			seen[i] = house.active;
 		}
 		Assert.Equal(new[] { false, true, false }, seen);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -307,6 +317,7 @@ public class CoreTests {
 		manager.enableExtras = false;
 		EngineHost.Step();
 		Assert.Equal(new[] { true, false }, new[] { fps.active, extra.active });
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -329,6 +340,7 @@ public class CoreTests {
 			Assert.Equal(3f * (Time.time - 0.04f), slave.position.x, 3);
 			Assert.NotEqual(body.transform.position.x, slave.position.x, 3);
 		}
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -347,6 +359,7 @@ public class CoreTests {
 			seen[i] = enemy.visible;
 		}
 		Assert.Equal(new[] { true, false, true }, seen);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
