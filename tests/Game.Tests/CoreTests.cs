@@ -20,10 +20,6 @@ public class CoreTests {
 		o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(o, value);
 	}
 
-	static GameManager Manager() {
-		return Add<GameManager>("GameManager");
-	}
-
 	[Fact]
 	public void Logo_FadesSecondTextureInAndOut_ThenLoadsLevel1() {
 		EngineHost.Reset();
@@ -152,7 +148,7 @@ public class CoreTests {
 		HealthController near = null, far = null;
 		DamageRadius blast = null;
 		EngineHost.BuildScene(() => {
-			manager = Manager();
+			manager = Add<GameManager>("GameManager");
 			GameObject player = new GameObject("Player");
 			player.tag = "Player";
 			near = Target(new Vector3(1, 0, 1));
@@ -305,7 +301,7 @@ public class CoreTests {
 		GameManager manager = null;
 		GameObject fps = null, extra = null;
 		EngineHost.BuildScene(() => {
-			manager = Manager();
+			manager = Add<GameManager>("GameManager");
 			fps = Add<Transform>("Counter", Add<EnableFPS>("FPS").transform).gameObject;
 			extra = Add<Transform>("Splash", Add<EnableExtras>("Extras").transform).gameObject;
 		});
