@@ -87,6 +87,7 @@ public static class Play {
 		RangedWeapon pistol = Weapon<RangedWeapon>("pistol");
 		GameObject bullet = EngineHost.Prefab("Bullet");
 		bullet.AddComponent<Rigidbody>().useGravity = false;
+		bullet.AddComponent<BoxCollider>().isTrigger = true;
 		bullet.AddComponent<Projectile>();
 		SetField(pistol, "projectile", bullet);
 		SetField(weapons, "weapons", new Weapon[] { Weapon<MeleeWeapon>("tire iron"), pistol, Weapon<SpecialWeapon>("chainsaw") });
