@@ -123,7 +123,7 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		internal GameObject go;
-		internal bool awoken, started, pendingAwake;
+		internal bool awoken, started, pendingAwake, deserialized;
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
@@ -291,6 +291,7 @@ namespace UnityEngine {
 		public Transform parent {
 			get { return parentTransform; }
 			set {
+				for (Transform t = value; t != null; t = t.parentTransform) if (t == this) return; // Unity refuses a parent inside its own subtree
 				Vector3 p = position; Quaternion r = rotation;
 				SetParentLocal(value);
 				position = p; rotation = r;
