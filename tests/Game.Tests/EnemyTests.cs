@@ -11,7 +11,7 @@ public class EnemyTests {
 
 	public static AnimationClip[] A(params string[] names) { return names.Select(n => new AnimationClip(n, 1)).ToArray(); }
 
-	static GameObject Obj(string name, Vector3 pos, Transform parent = null) {
+	public static GameObject Obj(string name, Vector3 pos, Transform parent = null) {
 		GameObject g = new GameObject(name);
 		g.transform.parent = parent;
 		g.transform.position = pos;
@@ -40,6 +40,15 @@ public class EnemyTests {
 		bone = EngineHost.Prefab("Bone");
 		bone.AddComponent<Rigidbody>();
 		boom = EngineHost.Prefab("Boom");
+	}
+
+	// a shot that flies and hits what it meets
+	public static GameObject Shot(string name, float damage) {
+		GameObject g = EngineHost.Prefab(name);
+		g.AddComponent<Rigidbody>().useGravity = false;
+		g.AddComponent<SphereCollider>().isTrigger = true;
+		g.AddComponent<Projectile>().damage = damage;
+		return g;
 	}
 
 	// an enemy's body: collider, rigidbody, health, animation, renderer
@@ -119,14 +128,12 @@ public class EnemyTests {
 			z.attackRange = 10;
 			z.gun = gun = Obj("Gun", new Vector3(0, 1.5f, 9), z.transform).AddComponent<RangedWeapon>();
 			gun.fxObject = Obj("Muzzle", new Vector3(0, 1.5f, 8), gun.transform).transform;
-			GameObject bullet = EngineHost.Prefab("Bullet");
-			bullet.AddComponent<Projectile>();
-			typeof(RangedWeapon).GetField("projectile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gun, bullet);
+			typeof(RangedWeapon).GetField("projectile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gun, Shot("Bullet", 1));
 			new GameObject("WeaponManager").AddComponent<WeaponManager>().activeWeapon = gun;
 		});
 		Assert.True(Until(() => GameObject.Find("Bullet(Clone)") != null));
 		Assert.Equal(S.ATTACK, z.state);
-		Assert.Equal(z.gameObject, GameObject.Find("Bullet(Clone)").GetComponent<Projectile>().Owner);
+		Assert.True(Until(() => playerHealth.health == 99, 1));
 		Assert.Equal(99, gun.contents);
 		Assert.Empty(EngineHost.Errors);
 	}
@@ -387,14 +394,14 @@ public class EnemyTests {
 		EngineHost.BuildScene(() => {
 			Level(0);
 			b = Boss(BossController.BossType.CAYHILLE, 25);
-			b.projectile = EngineHost.Prefab("Fireball");
-			b.projectile.AddComponent<Projectile>();
-			b.firePoint = b.minionPoint = Obj("Hand", new Vector3(0, 3, 24), b.transform).transform;
+			b.projectile = Shot("Fireball", 50);
+			b.projectile.GetComponent<SphereCollider>().radius = 1.5f;
+			b.firePoint = Obj("Hand", new Vector3(3, 3, 26), b.transform).transform;
+			b.minionPoint = Obj("Nest", new Vector3(6, 4, 25)).transform;
 			b.minion = Zombie(EngineHost.Prefab("Zombie"), 0).gameObject;
 		});
 		Enter(b);
-		Assert.True(Until(() => GameObject.Find("Fireball(Clone)") != null, 30));
-		Assert.Equal(b.gameObject, GameObject.Find("Fireball(Clone)").GetComponent<Projectile>().Owner);
+		Assert.True(Until(() => playerHealth.health <= 50, 30));
 		Assert.True(Until(() => GameObject.Find("Zombie(Clone)") != null, 30));
 		Assert.False(GameObject.Find("Zombie(Clone)").GetComponent<EnemyMoveController>().grounded);
 		Assert.Empty(EngineHost.Errors);
