@@ -4,7 +4,7 @@ public class DialogBox : MonoBehaviour {
 	private static DialogBox _instance;
 
 	public SpriteText text;
-	public float showTime = 3.0f;
+	public float showTime = 2.0f;
 	[HideInInspector]
 	public bool isActive;
 	private bool stayOpen;

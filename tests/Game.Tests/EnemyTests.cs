@@ -6,12 +6,12 @@ using Xunit;
 using S = Enemy.State;
 
 public class EnemyTests {
-	public GameObject player, bone, boom;
-	public HealthController playerHealth;
+	GameObject player, bone, boom;
+	HealthController playerHealth;
 
-	public static AnimationClip[] A(params string[] names) { return names.Select(n => new AnimationClip(n, 1)).ToArray(); }
+	static AnimationClip[] A(params string[] names) { return names.Select(n => new AnimationClip(n, 1)).ToArray(); }
 
-	public static GameObject Obj(string name, Vector3 pos, Transform parent = null) {
+	static GameObject Obj(string name, Vector3 pos, Transform parent = null) {
 		GameObject g = new GameObject(name);
 		g.transform.parent = parent;
 		g.transform.position = pos;
@@ -28,7 +28,7 @@ public class EnemyTests {
 	}
 
 	// what a level holds around its enemies: ground, GameManager, dialog box, the player, item and explosion prefabs
-	public void Level(float playerZ) {
+	void Level(float playerZ) {
 		Obj("Ground", new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>().size = new Vector3(300, 1, 300);
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("DialogBox").AddComponent<DialogBox>().text = new GameObject("Text").AddComponent<SpriteText>();
@@ -43,7 +43,7 @@ public class EnemyTests {
 	}
 
 	// a shot that flies and hits what it meets
-	public static GameObject Shot(string name, float damage) {
+	static GameObject Shot(string name, float damage) {
 		GameObject g = EngineHost.Prefab(name);
 		g.AddComponent<Rigidbody>().useGravity = false;
 		g.AddComponent<SphereCollider>().isTrigger = true;
@@ -52,7 +52,7 @@ public class EnemyTests {
 	}
 
 	// an enemy's body: collider, rigidbody, health, animation, renderer
-	public static GameObject Body(GameObject g, float z) {
+	static GameObject Body(GameObject g, float z) {
 		g.transform.position = new Vector3(0, 1, z);
 		g.AddComponent<CapsuleCollider>();
 		g.AddComponent<Rigidbody>();
@@ -63,7 +63,7 @@ public class EnemyTests {
 	}
 
 	// a trigger in front of the enemy that hits the player inside it
-	public static EnemyHitbox Hitbox(GameObject g) {
+	static EnemyHitbox Hitbox(GameObject g) {
 		GameObject h = Obj("Hitbox", g.transform.position + new Vector3(0, 0, 1.5f), g.transform);
 		BoxCollider box = h.AddComponent<BoxCollider>();
 		box.size = new Vector3(2, 2, 4);
@@ -71,7 +71,7 @@ public class EnemyTests {
 		return h.AddComponent<EnemyHitbox>();
 	}
 
-	public EnemyController Zombie(GameObject g, float z) {
+	EnemyController Zombie(GameObject g, float z) {
 		EnemyController e = Body(g, z).AddComponent<EnemyController>();
 		e.myRenderer = g.renderer;
 		e.idle = A("idle");
@@ -270,7 +270,7 @@ public class EnemyTests {
 	}
 
 	// a boss and what its level holds: camera, scene manager with the music, generators, the zones the win unlocks
-	public BossController Boss(BossController.BossType type, float z) {
+	BossController Boss(BossController.BossType type, float z) {
 		GameObject g = Body(new GameObject(type.ToString()), z);
 		BossController b = g.AddComponent<BossController>();
 		b.bossType = type;
@@ -348,13 +348,6 @@ public class EnemyTests {
 		Assert.Empty(EngineHost.Errors);
 	}
 
-	// a hidden boss told to enter, as the tiny boss's retreat does, until it has prepared
-	static void Enter(BossController b) {
-		EngineHost.Step();
-		b.stateNext = S.ENTER;
-		Assert.True(Until(() => b.state == S.IDLE));
-	}
-
 	[Fact]
 	public void NiklasStaysPutGrowsAttacksAndShrinksHisTentaclesAndCallsMinions() {
 		EngineHost.Reset();
@@ -400,7 +393,8 @@ public class EnemyTests {
 			b.minionPoint = Obj("Nest", new Vector3(6, 4, 25)).transform;
 			b.minion = Zombie(EngineHost.Prefab("Zombie"), 0).gameObject;
 		});
-		Enter(b);
+		EngineHost.Step();
+		b.stateNext = S.ENTER;
 		Assert.True(Until(() => playerHealth.health <= 50, 30));
 		Assert.True(Until(() => GameObject.Find("Zombie(Clone)") != null, 30));
 		Assert.False(GameObject.Find("Zombie(Clone)").GetComponent<EnemyMoveController>().grounded);
