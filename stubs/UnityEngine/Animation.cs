@@ -85,7 +85,7 @@ namespace UnityEngine {
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
 		public void Stop() { foreach (AnimationState s in States.Values) { s.playing = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; s.playing = false; s.time = 0; }
+		public void Stop(string name) { if (name == null) return; AnimationState s = this[name]; s.playing = false; s.time = 0; }
 		public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0; }
 		public void Rewind(string name) { this[name].time = 0; }
 		public void SyncLayer(int layer) { }

@@ -190,10 +190,10 @@ public class EnemyTests {
 	}
 
 	[Fact]
-	public void TinyBossIntroDefeatDialogAndRetreatToTheBoss() {
+	public void TinyBossIntroDefeatDialogAndRetreatCallTheBoss() {
 		EngineHost.Reset();
 		EnemyController tiny = null;
-		Enemy boss = null;
+		BossController boss = null;
 		ExplodingMachine machine = null;
 		EngineHost.BuildScene(() => {
 			Level(0);
@@ -203,7 +203,7 @@ public class EnemyTests {
 			tiny.deadIdleFront = A("lie");
 			tiny.explosion = boom;
 			tiny.retreatPoint = Obj("Lair", new Vector3(6, 1, 8)).transform;
-			boss = Obj("Niklas", new Vector3(6, 1, 12)).AddComponent<Enemy>();
+			boss = Boss(BossController.BossType.NIKLAS, 12);
 			tiny.retreatObject = boss.transform;
 			tiny.machine = machine = Obj("Machine", new Vector3(6, 1, 14)).AddComponent<ExplodingMachine>();
 			machine.explosion = boom;
@@ -219,8 +219,8 @@ public class EnemyTests {
 		Assert.Equal(DialogData.dialogTinyNiklasEndMsg, DialogBox.Instance.text.Text);
 		Assert.True(Until(() => tiny.state == S.RETREAT));
 		Assert.True(Until(() => tiny == null));
-		Assert.True(boss.gameObject.active);
-		Assert.Equal(S.ENTER, boss.stateNext);
+		Assert.True(Until(() => boss.state == S.ENTER, 0.1f));
+		Assert.Equal(DialogData.dialogNIklasEnterMsg, DialogBox.Instance.text.Text);
 		Assert.True(machine == null);
 		Assert.Equal(2, GameObject.FindGameObjectsWithTag("Untagged").Count(g => g.name == "Boom(Clone)"));
 		Assert.Empty(EngineHost.Errors);
