@@ -1,5 +1,5 @@
 // The start: plays the host's part for one small gameplay level. It builds the level from the game's components as
-// a scene would hold them, holds a touch on the move joystick and runs the loop, printing what happens.
+// a scene would hold them, holds a touch on the move joystick, taps attack once the enemy is near, and runs the loop, printing what happens.
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -8,7 +8,7 @@ public static class Play {
 	public static GameObject player, enemy, bone;
 
 	public static void Main(string[] args) {
-		float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 6f;
+		float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 8f;
 		EngineHost.Reset();
 		EngineHost.RegisterLevel(2, "level", BuildLevel);
 		Application.LoadLevel("level");
@@ -16,10 +16,11 @@ public static class Play {
 		EngineHost.TouchDown(0, new Vector2(160f, 300f));
 		for (float t = 0; t < seconds && !EngineHost.QuitRequested; t += 0.5f) {
 			EngineHost.Run(0.5f);
+			if (t >= 2f) PlayerController.Instance.buttonAttack.Tap();
 			EnemyController e = enemy != null ? enemy.GetComponent<EnemyController>() : null;
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "t={0:F1}s player {1} enemy {2} health {3} bones {4}{5}",
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "t={0:F1}s player {1} health {6} | enemy {2} health {3} | bones {4}{5}",
 				Time.time, player.transform.position, e != null ? e.state.ToString() : "gone",
-				e != null ? e.GetComponent<HealthController>().health : 0f, GameManager.Instance.bonesCount, bone == null ? " (bone picked up)" : ""));
+				e != null ? e.GetComponent<HealthController>().health : 0f, GameManager.Instance.bonesCount, bone == null ? " (bone picked up)" : "", player.GetComponent<HealthController>().health));
 		}
 		EngineHost.TouchUp(0);
 	}
@@ -81,7 +82,9 @@ public static class Play {
 		SetField(anims, "lowerBodyBone", spine);
 		SetField(anims, "aimingBone", upperBody);
 		SetField(anims, "meleeAttacks", new[] { "attackMelee1", "attackMelee2" });
+		SetField(anims, "meleeAttacksFx", new[] { Add<Renderer>("Fx1").transform, Add<Renderer>("Fx2").transform });
 		SetField(anims, "specialAttacks", new[] { "attackChainsaw1" });
+		SetField(anims, "specialAttacksFx", new[] { Add<Renderer>("SawFx").transform });
 		SetField(anims, "sfxStepDirt", new[] { new AudioClip(0.3f) });
 		WeaponManager weapons = player.AddComponent<WeaponManager>();
 		RangedWeapon pistol = Weapon<RangedWeapon>("pistol");
@@ -90,7 +93,13 @@ public static class Play {
 		bullet.AddComponent<BoxCollider>().isTrigger = true;
 		bullet.AddComponent<Projectile>();
 		SetField(pistol, "projectile", bullet);
-		SetField(weapons, "weapons", new Weapon[] { Weapon<MeleeWeapon>("tire iron"), pistol, Weapon<SpecialWeapon>("chainsaw") });
+		MeleeWeapon tireIron = Weapon<MeleeWeapon>("tire iron");
+		tireIron.damage = 10f;
+		MeleeHitbox strike = Add<MeleeHitbox>("Strike", player.transform);
+		strike.transform.localPosition = new Vector3(0f, 1f, 1f);
+		strike.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		SetField(tireIron, "hitbox", strike);
+		SetField(weapons, "weapons", new Weapon[] { tireIron, pistol, Weapon<SpecialWeapon>("chainsaw") });
 
 		GameObject cam = new GameObject("Main Camera");
 		cam.tag = "MainCamera";
@@ -124,7 +133,10 @@ public static class Play {
 		zombie.deadIdleFront = Clips("deadFront");
 		zombie.deadIdleBack = Clips("deadBack");
 		EnemyHitbox hitbox = Add<EnemyHitbox>("Hitbox", enemy.transform);
-		hitbox.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		hitbox.transform.localPosition = new Vector3(0f, 1f, 1f);
+		BoxCollider reach = hitbox.gameObject.AddComponent<BoxCollider>();
+		reach.isTrigger = true;
+		reach.size = new Vector3(1f, 2f, 1.5f);
 		hitbox.damage = 10f;
 		zombie.attackHitbox = new[] { hitbox };
 
