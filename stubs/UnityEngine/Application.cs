@@ -71,10 +71,8 @@ namespace UnityEngine {
 
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return HasKey(key) ? int.Parse(Prefs[key]) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return HasKey(key) ? float.Parse(Prefs[key], System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return HasKey(key) ? Prefs[key] : defaultValue; }
 		public static void SetInt(string key, int value) { Prefs[key] = value.ToString(); }
-		public static void SetFloat(string key, float value) { Prefs[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Prefs[key] = value.Replace('\n', ' '); }
 		public static void Save() { File.WriteAllLines(FilePath, Prefs.Select(p => p.Key + "\t" + p.Value)); }
 		public static void DeleteAll() { prefs = new Dictionary<string, string>(); File.Delete(FilePath); }

@@ -166,8 +166,6 @@ namespace UnityEngine {
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-
-		public void StopAllCoroutines() { EngineHost.coroutines.RemoveAll(c => c.owner == this); }
 	}
 
 	public sealed class GameObject : Object {
