@@ -246,7 +246,8 @@ public class BossController : Enemy {
 				ChangeStateTo(State.CHASE, UnityEngine.Random.Range(3.0f, 5.0f));
 			break;
 		case State.CHASE:
-			moveController.moveSpeed = moveSpeed;
+			if (moveController != null)
+				moveController.moveSpeed = moveSpeed;
 			EnableAnims(true);
 			ChangeStateTo(State.ATTACK, UnityEngine.Random.Range(2.0f, 4.0f));
 			break;

@@ -66,6 +66,7 @@ public class MapBox : MonoBehaviour
     }
     void OnEquipChanged() {
         itemUnlocked = GameManager.Instance.ItemUnlocked(itemName);
+        itemOwned = GameManager.Instance.mapItems[itemIndex].itemOwned;
         if (itemUnlocked)
         {
             itemLock.gameObject.SetActiveRecursively(false);

@@ -125,36 +125,36 @@ public class PlayerController : MonoBehaviour
 
 	void OnAttackButton(IUIObject obj)
 	{
-		weaponManager.FireWeapon(PlayerCamera.Instance.firePoint);
+		if (!SceneManager.Instance.blockInput) weaponManager.FireWeapon(PlayerCamera.Instance.firePoint);
 	}
 
 	void OnChargeButton(IUIObject obj)
 	{
-		chargeTimer.Start();
+		if (!SceneManager.Instance.blockInput) chargeTimer.Start();
 	}
 
 	void OnMeleeButton(IUIObject obj)
 	{
-		SetMode(Weapon.WeaponType.Melee);
+		if (!SceneManager.Instance.blockInput) SetMode(Weapon.WeaponType.Melee);
 	}
 
 	void OnRangedButton(IUIObject obj)
 	{
-		SetMode(Weapon.WeaponType.Ranged);
+		if (!SceneManager.Instance.blockInput) SetMode(Weapon.WeaponType.Ranged);
 	}
 
 	void OnSpecialButton(IUIObject obj)
 	{
-		SetMode(Weapon.WeaponType.Special);
+		if (!SceneManager.Instance.blockInput) SetMode(Weapon.WeaponType.Special);
 	}
 
 	void OnNextWeaponButton(IUIObject obj)
 	{
-		weaponManager.ActivateNextWeapon();
+		if (!SceneManager.Instance.blockInput) weaponManager.ActivateNextWeapon();
 	}
 
 	void OnPrevWeaponButton(IUIObject obj)
 	{
-		weaponManager.ActivatePrevWeapon();
+		if (!SceneManager.Instance.blockInput) weaponManager.ActivatePrevWeapon();
 	}
 }

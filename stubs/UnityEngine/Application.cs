@@ -13,7 +13,7 @@ namespace UnityEngine {
 	public class Application {
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string persistentDataPath {
-			get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zombie-game-" + Environment.ProcessId)).FullName; }
+			get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zombie-game")).FullName; }
 		}
 		public static void LoadLevel(int index) { EngineHost.LoadLevel(index); }
 		public static void LoadLevel(string name) { EngineHost.LoadLevel(name); }
@@ -81,7 +81,6 @@ namespace UnityEngine {
 	// reads file:// and jar:file://archive!/entry addresses; what can't be read gives no bytes
 	public class WWW {
 		public byte[] bytes { get; private set; }
-		public string error { get; private set; }
 
 		public WWW(string url) {
 			bytes = new byte[0];
@@ -94,10 +93,7 @@ namespace UnityEngine {
 						bytes = m.ToArray();
 					}
 				} else if (url.StartsWith("file://")) bytes = File.ReadAllBytes(url.Substring(7));
-				else error = "no network";
-			} catch (Exception e) {
-				error = e.Message;
-			}
+			} catch (Exception) { }
 		}
 	}
 

@@ -60,8 +60,6 @@ namespace UnityEngine {
 			return go;
 		}
 
-		public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
-
 		public static void RegisterLevel(int index, string name, Action build) {
 			levels[name] = new KeyValuePair<int, Action>(index, build);
 		}

@@ -13,7 +13,6 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
 		float playedTime;
 		bool playing;
 
@@ -27,7 +26,6 @@ namespace UnityEngine {
 			go.transform.position = position;
 			AudioSource source = go.AddComponent<AudioSource>();
 			source.clip = clip;
-			source.volume = volume;
 			source.Play();
 			go.AddComponent<OneShot>();
 		}

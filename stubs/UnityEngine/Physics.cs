@@ -135,7 +135,6 @@ namespace UnityEngine {
 	public class CharacterController : Collider {
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f, height = 2f;
-		public bool isGrounded;
 		public Vector3 velocity;
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f); } }
@@ -147,7 +146,6 @@ namespace UnityEngine {
 			if (motion.y == 0 && wanted.y < 0) flags |= CollisionFlags.Below;
 			if (motion.y == 0 && wanted.y > 0) flags |= CollisionFlags.Above;
 			if ((motion.x == 0 && wanted.x != 0) || (motion.z == 0 && wanted.z != 0)) flags |= CollisionFlags.Sides;
-			isGrounded = (flags & CollisionFlags.Below) != 0;
 			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (Collider hit in hits.Distinct()) {
 				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = hit, controller = this, moveDirection = (flags & CollisionFlags.Sides) != 0 ? new Vector3(wanted.x, 0, wanted.z).normalized : wanted.normalized }, SendMessageOptions.DontRequireReceiver);

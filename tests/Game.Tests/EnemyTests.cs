@@ -398,6 +398,13 @@ public class EnemyTests {
 		Assert.True(Until(() => playerHealth.health <= 50, 30));
 		Assert.True(Until(() => GameObject.Find("Zombie(Clone)") != null, 30));
 		Assert.False(GameObject.Find("Zombie(Clone)").GetComponent<EnemyMoveController>().grounded);
+		Assert.True(Until(() => b.state == S.IDLE));
+		GameObject pillar = Obj("Pillar", new Vector3(0, 2, 12));
+		pillar.AddComponent<BoxCollider>().size = new Vector3(4, 8, 1);
+		Assert.True(Until(() => b.state == S.CHASE, 15));
+		Assert.True(Until(() => GameObject.Find("Fireball(Clone)") == null, 5));
+		UnityEngine.Object.Destroy(pillar);
+		Assert.True(Until(() => GameObject.Find("Fireball(Clone)") != null, 15));
 		Assert.Empty(EngineHost.Errors);
 	}
 }

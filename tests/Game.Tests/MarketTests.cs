@@ -239,10 +239,6 @@ public class MarketTests {
 		Assert.True(mv.boss.active);
 		Assert.Equal(2, gm.mapItemSelected);
 		mv.closeButton.Tap();
-		boss.itemOwned = true;
-		boss.expandButton.Tap();
-		Assert.Equal("defeated", mv.marketBonusText.Text);
-		mv.closeButton.Tap();
 
 		zoneA.expandButton.Tap();
 		Assert.Equal(new[] { true, true, false }, mv.zoneLevels.Select(r => r.controlIsEnabled));
@@ -340,13 +336,13 @@ public class MarketTests {
 		Assert.Equal(945, gm.bonesCount);
 		EngineHost.Step();
 		Assert.False(ev.healButton.gameObject.active);
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	static T Arm<T>(string name, Transform parent) where T : Weapon {
 		T w = new GameObject(name).AddComponent<T>();
 		w.transform.parent = parent;
 		return w;
-		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -433,6 +429,10 @@ public class MarketTests {
 		Assert.Equal(1, Object.FindSceneObjectsOfType(typeof(GameManager)).Length);
 		Tab(Cat.MAP);
 		Assert.False(zoneB.itemLock.gameObject.active);
+		boss.expandButton.Tap();
+		EngineHost.Step();
+		Assert.Equal("defeated", mv.marketBonusText.Text);
+		Assert.Equal("niklas_unlocked", mv.bossImage.AnimName);
 		Assert.Empty(EngineHost.Errors);
 	}
 }
