@@ -561,7 +561,7 @@ public class AnimationController : MonoBehaviour {
 		else {
 			
 			// Retrieve information from the camera.
-			aimTargetPos = playerCamera.aimTarget.position;
+			aimTargetPos = playerCamera.aimTarget.position - myTransform.position;
 		}
 		
 		// Local variable definition.
@@ -980,7 +980,7 @@ public class AnimationController : MonoBehaviour {
 			else {
 				playerAnimation.Play( getHitLightNormal );
 			}
-			playerAnimation.Rewind();
+			playerAnimation.Rewind(playerController.weaponMode == Weapon.WeaponType.Special ? getHitLightChainsaw : getHitLightNormal);
 		}
 	}
 	

@@ -238,7 +238,7 @@ public class BossController : Enemy {
 			break;
 		case State.IDLE:
 			characterAnimation.Stop();
-			if (moveController != null && UnityEngine.Random.Range(0,1) == 0)
+			if (moveController != null && UnityEngine.Random.Range(0,2) == 0)
 				ChangeStateTo(State.CHASE, UnityEngine.Random.Range(3.0f, 5.0f));
 			else if (CanSeeTarget(playerGO) > 0)
 				ChangeStateTo(State.ATTACK, UnityEngine.Random.Range(3.0f, 5.0f));
@@ -280,7 +280,7 @@ public class BossController : Enemy {
 					tent.OnChangeAnim(NiklasTentacle.State.ATTACK + index + 1);
 				}
 			} else if (projectile == null || minions.Count < minionMax) {
-				if (runAnims.Length > 0) {
+				if (runAnims.Length > 0 && moveController != null) {
 					ChangeStateTo(State.DASH, 0.1f);
 				} else {
 					index = UnityEngine.Random.Range(0, attackType3Anims.Length);
@@ -366,9 +366,10 @@ public class BossController : Enemy {
 		if (stateNext != state)
 			InitState();
 		
+		Quaternion rotationPrev = transform.rotation;
 		Transform lookTransform = myTransform;
 		lookTransform.LookAt(target.position);
-		Quaternion rotation = Quaternion.RotateTowards(transform.rotation, lookTransform.rotation, 10.0f);
+		Quaternion rotation = Quaternion.RotateTowards(rotationPrev, lookTransform.rotation, 10.0f);
 		transform.rotation = rotation;
 		
 		switch (state) {

@@ -27,6 +27,7 @@ public class DestroyWhenDone : MonoBehaviour {
 											"onComplete","DestroyIt",
 											"onCompleteTarget",gameObject
 											));
+				enabled = false;
 			}else{
 				DestroyIt();
 			}

@@ -12,7 +12,7 @@ public class DisableOutsideRadius : MonoBehaviour {
 	}
 	// Use this for initialization
 	void Awake () {
-		if (disabled)return;
+		if (disabled || sphereCollider != null)return;
 		if (transform.parent != null){
 			target = transform.parent.gameObject;
 		}

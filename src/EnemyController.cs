@@ -289,11 +289,11 @@ public class EnemyController : Enemy
         }
         if (strafeLeftAnim != null)
         {
-            strafeLeftAnim.enabled = true;
+            strafeLeftAnim.enabled = newState;
         }
         if (strafeRightAnim != null)
         {
-            strafeRightAnim.enabled = true;
+            strafeRightAnim.enabled = newState;
         }
     }
 
@@ -576,7 +576,7 @@ public class EnemyController : Enemy
             moveController.moveSpeed = moveSpeed;
             moveController.strafeEnabled = true;
             EnableAnims(true);
-            if (dist <= attackRange)
+            if (dist > attackRange)
 			{
                 stateChange = State.CHASE;
             }
@@ -606,7 +606,7 @@ public class EnemyController : Enemy
                 {
 					if (!characterAnimation.IsPlaying(curAnim))
 					{
-						if (statePrev == State.ATTACK && Random.Range(0, 1) == 0)
+						if (statePrev == State.ATTACK && Random.Range(0, 2) == 0)
 						{
 							ChangeState(State.IDLE);
 						}
@@ -646,7 +646,7 @@ public class EnemyController : Enemy
                 {
 					if (!characterAnimation.IsPlaying(curAnim))
 					{
-						if (statePrev == State.ATTACK2 && Random.Range(0, 1) == 0)
+						if (statePrev == State.ATTACK2 && Random.Range(0, 2) == 0)
 						{
 							ChangeState(State.IDLE);
 						}

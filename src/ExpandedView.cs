@@ -54,6 +54,7 @@ public class ExpandedView : MonoBehaviour
     }
     void OnEnable()
     {
+        gameManager = GameManager.Instance;
         if (gameManager != null)
         {
             gameManager.blockInput = true;
@@ -218,7 +219,7 @@ public class ExpandedView : MonoBehaviour
     {
         PopupPanel.Instance.OnButtonPressed -= new PopupPanel.ButtonPressedHandler(OnButtonPressed);
         PopupPanel.Instance.Close();
-        gameManager.blockInput = false;
+        gameManager.blockInput = gameObject.active;
     }
     void OnExpandButton(IUIObject obj)
     {

@@ -20,7 +20,7 @@ public class Joystick : MonoBehaviour
 			if (touch.fingerId != fingerId)
 				continue;
 
-			if (touch.phase == TouchPhase.Ended)
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 			{
 				fingerId = -1;
 				axisX = 0f;

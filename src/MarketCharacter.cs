@@ -146,14 +146,14 @@ public class MarketCharacter : MonoBehaviour {
             {
                 playerAnimation[idle].enabled = true;
 
-                playerAnimation.CrossFade(specialWeaponDraw);
+                playerAnimation.CrossFade(idle);
             }
         }
         else
         {
             playerAnimation[idle].enabled = true;
 
-            playerAnimation.CrossFade(specialWeaponDraw);
+            playerAnimation.CrossFade(idle);
         }
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class ONGUIS : MonoBehaviour {
 	 
@@ -12,12 +13,16 @@ public class ONGUIS : MonoBehaviour {
 		if(GUI.Button(new Rect(0,0,200,200),"shoutscreen")){ 
 			
 			Application.CaptureScreenshot("Screenshot.png");
-			
-			AndroidJavaClass jo = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject joa = jo.GetStatic<AndroidJavaObject>("currentActivity");
-			joa.Call("ShareWeiBo",Application.persistentDataPath);
-			
-			
+			StartCoroutine(Share());
 		}
+	}
+	
+	// the screenshot is written at the end of the frame: share it on the next one
+	IEnumerator Share()
+	{
+		yield return null;
+		AndroidJavaClass jo = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject joa = jo.GetStatic<AndroidJavaObject>("currentActivity");
+		joa.Call("ShareWeiBo",Application.persistentDataPath);
 	}
 }

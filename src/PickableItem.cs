@@ -57,9 +57,10 @@ public class PickableItem : MonoBehaviour {
 	}
 	
 	protected virtual void Update () {
+		bool expires = lifetime > 0f;
 		lifetime = Mathf.Max(0f,  lifetime - Time.deltaTime );
 		// Destroy the orb if the lifetime expired
-		if (lifetime == 0f) {
+		if (expires && lifetime == 0f) {
 			if (expireParticles != null && emitParticle)
 				Instantiate (expireParticles, myTransform.position, Quaternion.identity);
 			Destroy (parentObject);

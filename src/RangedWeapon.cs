@@ -75,7 +75,7 @@ public class RangedWeapon : Weapon {
                 proj.damage = damage;
                 proj.force = force;
 
-                if (transform.parent.gameObject != null) {
+                if (transform.parent != null) {
                     proj.Owner = transform.parent.gameObject;
                 } else {
                     proj.Owner = transform.root.gameObject;

@@ -176,8 +176,8 @@ public class ZombieDogController : Enemy {
 		idleAnim.enabled = state;
 		walkAnim.enabled = state;
 		if (runAnim != null) runAnim.enabled = state;
-		if (strafeLeftAnim != null) strafeLeftAnim.enabled = true;
-		if (strafeRightAnim != null) strafeRightAnim.enabled = true;
+		if (strafeLeftAnim != null) strafeLeftAnim.enabled = state;
+		if (strafeRightAnim != null) strafeRightAnim.enabled = state;
 	}
 	
 	void Show(bool state){
@@ -249,7 +249,7 @@ public class ZombieDogController : Enemy {
 			moveController.moveSpeed = moveSpeed;
 			moveController.strafeEnabled = true;
 			EnableAnims(true);
-			if (distToPlayer<=attackRange){
+			if (distToPlayer>attackRange){
 				stateChange = State.CHASE;
 			}else{
 				stateChange = State.ATTACK;
@@ -269,7 +269,7 @@ public class ZombieDogController : Enemy {
 						stateNext = State.CHASE;
 					}else if (attack.Length>0 && !characterAnimation.IsPlaying(curAnim)) {
 						//the enemy just attacked, should we keep attacking, go into idle, or go into other mode?
-						if (statePrev==State.ATTACK && Random.Range(0,1)==0){
+						if (statePrev==State.ATTACK && Random.Range(0,2)==0){
 							stateNext = State.IDLE;
 						}else{
 							attackNum = Random.Range(0,attack.Length);

@@ -19,17 +19,19 @@ namespace UnityEngine {
 		public static void LoadLevel(string name) { EngineHost.LoadLevel(name); }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 
-		// writes a blank PNG of the screen's size (on a device the file goes to persistentDataPath)
+		// writes a blank PNG of the screen's size at the end of the frame, as Unity does (on a device the file goes to persistentDataPath)
 		public static void CaptureScreenshot(string filename) {
-			int w = Screen.width, h = Screen.height;
-			MemoryStream pixels = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Fastest, true)) z.Write(new byte[(w * 3 + 1) * h]);
-			using (FileStream png = File.Create(Path.Combine(persistentDataPath, filename))) {
-				png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-				Chunk(png, "IHDR", BigEndian(w).Concat(BigEndian(h)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
-				Chunk(png, "IDAT", pixels.ToArray());
-				Chunk(png, "IEND", new byte[0]);
-			}
+			EngineHost.frameEnd.Add(() => {
+				int w = Screen.width, h = Screen.height;
+				MemoryStream pixels = new MemoryStream();
+				using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Fastest, true)) z.Write(new byte[(w * 3 + 1) * h]);
+				using (FileStream png = File.Create(Path.Combine(persistentDataPath, filename))) {
+					png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+					Chunk(png, "IHDR", BigEndian(w).Concat(BigEndian(h)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
+					Chunk(png, "IDAT", pixels.ToArray());
+					Chunk(png, "IEND", new byte[0]);
+				}
+			});
 		}
 
 		static byte[] BigEndian(int v) { return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }

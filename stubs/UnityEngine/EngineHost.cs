@@ -18,6 +18,7 @@ namespace UnityEngine {
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Touch> touches = new List<Touch>();
+		internal static readonly List<Action> frameEnd = new List<Action>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, KeyValuePair<int, Action>> levels = new Dictionary<string, KeyValuePair<int, Action>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
@@ -36,7 +37,7 @@ namespace UnityEngine {
 
 		public static void Reset() {
 			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
-			objects.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); touches.Clear();
+			objects.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); touches.Clear(); frameEnd.Clear();
 			resources.Clear(); levels.Clear(); Errors.Clear(); Drawn.Clear(); Played.Clear(); AndroidCalls.Clear();
 			Physics.pairs.Clear();
 			pending = null; pendingLevel = null; QuitRequested = false; LoadedLevel = -1; LoadedLevelName = null;
@@ -123,6 +124,8 @@ namespace UnityEngine {
 			Renderer.UpdateVisibility();
 			Drawn.Clear();
 			foreach (Component c in Live()) { if (Enabled(c)) Call(c, "OnGUI"); }
+			foreach (Action a in frameEnd.ToArray()) a();
+			frameEnd.Clear();
 			for (int i = touches.Count - 1; i >= 0; i--) {
 				Touch t = touches[i];
 				if (t.phase == TouchPhase.Ended) { touches.RemoveAt(i); continue; }

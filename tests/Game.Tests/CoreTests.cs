@@ -88,12 +88,15 @@ public class CoreTests {
 		EngineHost.Step();
 		Application.LoadLevel(1);
 		EngineHost.Step();
+		string shot = System.IO.Path.Combine(Application.persistentDataPath, "Screenshot.png");
+		System.IO.File.Delete(shot);
 		EngineHost.TouchDown(0, new Vector2(100, 540));
 		EngineHost.Step();
+		Assert.Empty(EngineHost.AndroidCalls);
+		Assert.True(System.IO.File.Exists(shot));
 		EngineHost.TouchUp(0);
 		EngineHost.Step();
 		Assert.Equal(new[] { "ShareWeiBo(" + Application.persistentDataPath + ")" }, EngineHost.AndroidCalls);
-		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "Screenshot.png")));
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -103,7 +106,7 @@ public class CoreTests {
 		AudioClip pickup = new AudioClip(0.5f);
 		GameObject expire = EngineHost.Prefab("Expire");
 		Catcher player = null;
-		Bone near = null, far = null;
+		Bone near = null, far = null, forever = null;
 		EngineHost.BuildScene(() => {
 			player = Add<Catcher>("Player");
 			player.tag = "Player";
@@ -111,6 +114,8 @@ public class CoreTests {
 			near = NewBone(new Vector3(4, 0, 0), pickup, expire);
 			far = NewBone(new Vector3(40, 0, 0), pickup, expire);
 			far.lifetime = 1f;
+			forever = NewBone(new Vector3(-40, 0, 0), pickup, expire);
+			forever.lifetime = 0f;
 		});
 		EngineHost.Step();
 		Assert.True(near.transform.position.x < 4f);
@@ -122,6 +127,7 @@ public class CoreTests {
 		Assert.True(far != null);
 		EngineHost.Run(0.6f);
 		Assert.True(far == null);
+		Assert.True(forever != null);
 		Assert.NotNull(GameObject.Find("Expire(Clone)"));
 		Assert.Equal(3, player.bones);
 		Assert.Empty(EngineHost.Errors);
@@ -274,10 +280,11 @@ public class CoreTests {
 	public void DisableOutsideRadius_TargetActiveOnlyWhilePlayerInside() {
 		EngineHost.Reset();
 		GameObject house = null, player = null;
+		SphereCollider zone = null;
 		EngineHost.BuildScene(() => {
 			house = new GameObject("House");
 			house.transform.position = new Vector3(10, 0, 0);
-			SphereCollider zone = Add<DisableOutsideRadius>("Zone", house.transform).GetComponent<SphereCollider>();
+			zone = Add<DisableOutsideRadius>("Zone", house.transform).GetComponent<SphereCollider>();
 			zone.transform.localPosition = Vector3.zero;
 			zone.isTrigger = true;
 			zone.radius = 5;
@@ -289,9 +296,15 @@ public class CoreTests {
 		for (int i = 0; i < 3; i++) {
 			player.transform.position = new Vector3(i == 1 ? 7 : 0, 0, 0);
 			EngineHost.Step();
+			if (i == 1) {
+				house.active = false;
+				house.active = true;
+				EngineHost.Step();
+			}
 			seen[i] = house.active;
 		}
 		Assert.Equal(new[] { false, true, false }, seen);
+		Assert.Equal(5f, zone.radius);
 		Assert.Empty(EngineHost.Errors);
 	}
 

@@ -295,7 +295,7 @@ public class MarketTests {
 		Assert.True(pp.gameObject.active);
 		Assert.Equal(0, gm.GetCharacterItem("max").itemLevel);
 		pp.leftButton.Tap();
-		Assert.False(gm.blockInput);
+		Assert.True(gm.blockInput);
 
 		gm.bonesCount = 1000;
 		ev.upgradeButton.Tap();
