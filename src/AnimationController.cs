@@ -23,7 +23,7 @@ public class AnimationController : MonoBehaviour {
 	}
 
 	// Player animation.
-	public new Animation playerAnimation = null;
+	public Animation playerAnimation = null;
 
 	// Component references
 	private PlayerController playerController = null;
@@ -565,7 +565,7 @@ public class AnimationController : MonoBehaviour {
 		}
 		
 		// Local variable definition.
-		Quaternion aimTargetRot = Quaternion.LookRotation( aimTargetPos );;
+		Quaternion aimTargetRot = Quaternion.LookRotation( aimTargetPos );
 
 		// Check to see if the player is aiming.
 		if ( playerController.IsAiming ) {

@@ -30,9 +30,9 @@ public class BoneBox : MonoBehaviour {
 		if (itemName == "1000 骨头") {
 			costText.Text =  Color.green + "    3 元" ;
 		} else if (itemName == "3000 骨头") {
-			costText.Text =  string.Empty + Color.green + "     6 元" ;
+			costText.Text =  Color.green + "     6 元" ;
 		} else if (itemName == "6000 骨头") {
-			costText.Text =  string.Empty + Color.green + "      9 元" ;
+			costText.Text =  Color.green + "      9 元" ;
 		}
 		OnEquipChanged( );
 	}

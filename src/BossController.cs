@@ -367,9 +367,8 @@ public class BossController : Enemy {
 			InitState();
 		
 		Quaternion rotationPrev = transform.rotation;
-		Transform lookTransform = myTransform;
-		lookTransform.LookAt(target.position);
-		Quaternion rotation = Quaternion.RotateTowards(rotationPrev, lookTransform.rotation, 10.0f);
+		myTransform.LookAt(target.position);
+		Quaternion rotation = Quaternion.RotateTowards(rotationPrev, myTransform.rotation, 10.0f);
 		transform.rotation = rotation;
 		
 		switch (state) {

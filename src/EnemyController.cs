@@ -100,7 +100,7 @@ public class EnemyController : Enemy
 
         if (waterPlane != null)
         {
-            splashTimer = new Timer(0.5f, new Timer.TimerDoneHandler(DoSplash), false);
+            splashTimer = new Timer(0.5f, DoSplash, false);
         }
         
         myTransform = transform;
@@ -381,9 +381,9 @@ public class EnemyController : Enemy
         {
             if (statePrev != state)
             {
-                base.transform.Translate(-2.0f, 0.0f, 0.0f);
-                Vector3 v = base.transform.position;
-                base.transform.Translate(2.0f, 0.0f, 0.0f);
+                transform.Translate(-2.0f, 0.0f, 0.0f);
+                Vector3 v = transform.position;
+                transform.Translate(2.0f, 0.0f, 0.0f);
                 
                 if (intro.Length > 0)
                 {
@@ -416,9 +416,9 @@ public class EnemyController : Enemy
         {
             if (statePrev != state)
             {
-                base.transform.Translate(-2.0f, 0.0f, 0.0f);
-                Vector3 v = base.transform.position;
-                base.transform.Translate(2.0f, 0.0f, 0.0f);
+                transform.Translate(-2.0f, 0.0f, 0.0f);
+                Vector3 v = transform.position;
+                transform.Translate(2.0f, 0.0f, 0.0f);
 
                 if (name == "Prefab_Tiny_Niklas")
                 {
@@ -440,7 +440,7 @@ public class EnemyController : Enemy
             if (name == "Prefab_Tiny_Cayhille" && !characterAnimation.IsPlaying(curAnim))
             {
                 DialogBox.Instance.Close();
-                Enemy retreatEnemy = ((Enemy)retreatObject.GetComponent(typeof(Enemy)));
+                Enemy retreatEnemy = (Enemy)retreatObject.GetComponent(typeof(Enemy));
                 retreatEnemy.stateNext = State.ENTER;
 
                 retreatObject.gameObject.SetActiveRecursively(true);
@@ -462,7 +462,7 @@ public class EnemyController : Enemy
 
             if (distToRetreat < 1.0f)
             {
-                Enemy retreatEnemy = ((Enemy)retreatObject.GetComponent(typeof(Enemy)));
+                Enemy retreatEnemy = (Enemy)retreatObject.GetComponent(typeof(Enemy));
                 retreatEnemy.stateNext = State.ENTER;
 
                 retreatObject.gameObject.SetActiveRecursively(true);
@@ -618,7 +618,7 @@ public class EnemyController : Enemy
 							moveController.moveSpeed = 0.0f;
 							if (attackTimer == null)
 							{
-								attackTimer = new Timer(attackDelay, new Timer.TimerDoneHandler(DoAttack), true);
+								attackTimer = new Timer(attackDelay, DoAttack, true);
 							}
 							else
 							{
@@ -658,7 +658,7 @@ public class EnemyController : Enemy
 							moveController.moveSpeed = 0.0f;
 							if (attackTimer == null)
 							{
-								attackTimer = new Timer(attackDelay, new Timer.TimerDoneHandler(DoAttack), true);
+								attackTimer = new Timer(attackDelay, DoAttack, true);
 							}
 							else
 							{
@@ -723,7 +723,7 @@ public class EnemyController : Enemy
         {
             if (ambientTimer == null)
             {
-                ambientTimer = new Timer(Random.Range(2, 5), new Timer.TimerDoneHandler(PlayAmbient), true);
+                ambientTimer = new Timer(Random.Range(2, 5), PlayAmbient, true);
             }
             else if (!ambientTimer.Running)
             {
@@ -823,7 +823,7 @@ public class EnemyController : Enemy
             newPos.y = waterPlane.position.y + 0.01f;
             waterWaves.transform.position = newPos;
             waterSplash.transform.position = newPos;
-            waterSplash.transform.rotation = myTransform.transform.rotation;
+            waterSplash.transform.rotation = myTransform.rotation;
             
             if (GameManager.Instance.enableExtras)
             {
@@ -957,7 +957,7 @@ public class EnemyController : Enemy
 
             if (stateTimer == null)
             {
-                stateTimer = new Timer(time, new Timer.TimerDoneHandler(ChangeState), true);
+                stateTimer = new Timer(time, ChangeState, true);
             }
             else if (!stateTimer.Running)
             {

@@ -48,10 +48,6 @@ public class ExpandedView : MonoBehaviour
     GameManager gameManager = null;
 
     string namesRecord;
-    public ExpandedView()
-    {
-
-    }
     void OnEnable()
     {
         gameManager = GameManager.Instance;
@@ -342,19 +338,19 @@ public class ExpandedView : MonoBehaviour
         else costIcon.PlayAnim("money");
         if (itemCurrency == CURRENCY.MONEY) {
             if(itemName == "1000 骨头") {
-                costText.Text = string.Empty + Color.green + "3  元";
+                costText.Text = Color.green + "3  元";
             }
             else if (itemName == "3000 骨头") {
-                costText.Text = string.Empty + Color.green + "6  元";
+                costText.Text = Color.green + "6  元";
             }
             else if (itemName == "6000 骨头") {
-                costText.Text = string.Empty + Color.green + "9  元";
+                costText.Text = Color.green + "9  元";
             }
-            else costText.Text = string.Empty + Color.green + itemCost.ToString() + " 元";
+            else costText.Text = Color.green + itemCost.ToString() + " 元";
         }
         else if (marketManager.category == MarketManager.Category.CHARACTERS)
         {
-            costText.Text = string.Empty + Color.green + itemCost.ToString();
+            costText.Text = Color.green + itemCost.ToString();
         }
         else costText.Text = itemCost.ToString();
 
@@ -384,7 +380,7 @@ public class ExpandedView : MonoBehaviour
         }
         else if (marketManager.category == MarketManager.Category.MELEE)
         {
-            itemRefillCostText.Text = ((int)(itemRefillQuantity * 100 / itemCapacity)).ToString() + "% = " + itemRefillCost.ToString() + " 骨头";
+            itemRefillCostText.Text = (itemRefillQuantity * 100 / itemCapacity).ToString() + "% = " + itemRefillCost.ToString() + " 骨头";
         }
         else if (marketManager.category == MarketManager.Category.CHARACTERS)
         {

@@ -49,7 +49,7 @@ public class PickableItem : MonoBehaviour {
 					continue;
 				}
 				if (myTransform.GetChild(c).renderer.bounds.extents.y > biggest.renderer.bounds.extents.y){
-					biggest = (Transform)myTransform.GetChild(c);
+					biggest = myTransform.GetChild(c);
 				}
 			}
 			rn = biggest.renderer;

@@ -33,8 +33,8 @@ public class RigidbodyInterpolator: MonoBehaviour
 	/// </summary>
 	private Quaternion rotation;
 
-	private RigidbodyInterpolator.RigidbodyState currentState;
-	private RigidbodyInterpolator.RigidbodyState previousState;
+	private RigidbodyState currentState;
+	private RigidbodyState previousState;
 
 	[SerializeField]
 	private RigidbodyInterpolation interpolation = RigidbodyInterpolation.Interpolate;
@@ -67,7 +67,7 @@ public class RigidbodyInterpolator: MonoBehaviour
 	{
 		position = transform.position;
 		rotation = transform.rotation;
-		currentState = new RigidbodyInterpolator.RigidbodyState(transform.position, transform.rotation, Time.time);
+		currentState = new RigidbodyState(transform.position, transform.rotation, Time.time);
 		previousState = currentState;
 	}
 
@@ -81,6 +81,6 @@ public class RigidbodyInterpolator: MonoBehaviour
 	private void FixedUpdate()
 	{
 		previousState = currentState;
-		currentState = new RigidbodyInterpolator.RigidbodyState(transform.position, transform.rotation, Time.time);
+		currentState = new RigidbodyState(transform.position, transform.rotation, Time.time);
 	}
 }
