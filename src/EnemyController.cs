@@ -239,9 +239,9 @@ public class EnemyController : Enemy
             enterRange = 100000.0f;
             alertRange = 100000.0f;
             moveSpeed *= speed;
-            for (int ii=0; ii<attackHitbox.Length; ii++)
+            for (int i=0; i<attackHitbox.Length; i++)
             {
-                attackHitbox[ii].damage *= damage;
+                attackHitbox[i].damage *= damage;
             }
             EnableAnims(true);
             if (enter.Length > 0)
@@ -382,7 +382,7 @@ public class EnemyController : Enemy
             if (statePrev != state)
             {
                 transform.Translate(-2.0f, 0.0f, 0.0f);
-                Vector3 v = transform.position;
+                Vector3 dialogPosition = transform.position;
                 transform.Translate(2.0f, 0.0f, 0.0f);
                 
                 if (intro.Length > 0)
@@ -392,15 +392,15 @@ public class EnemyController : Enemy
                 }
                 if (name == "Prefab_Tiny_Niklas")
                 {
-                    DialogBox.Instance.DoDialog(DialogData.dialogTinyNiklasStartMsg, v, false);
+                    DialogBox.Instance.DoDialog(DialogData.dialogTinyNiklasStartMsg, dialogPosition, false);
                 }
                 else if (name == "Prefab_Tiny_Edgar")
                 {
-                    DialogBox.Instance.DoDialog(DialogData.dialogTinyEdgarStartMsg, v, false);
+                    DialogBox.Instance.DoDialog(DialogData.dialogTinyEdgarStartMsg, dialogPosition, false);
                 }
                 else if (name == "Prefab_Tiny_Cayhille")
                 {
-                    DialogBox.Instance.DoDialog(DialogData.dialogTinyCayhilleStartMsg, v, false);
+                    DialogBox.Instance.DoDialog(DialogData.dialogTinyCayhilleStartMsg, dialogPosition, false);
                 }
             }
             else if (!DialogBox.Instance.isActive)
@@ -417,20 +417,20 @@ public class EnemyController : Enemy
             if (statePrev != state)
             {
                 transform.Translate(-2.0f, 0.0f, 0.0f);
-                Vector3 v = transform.position;
+                Vector3 dialogPosition = transform.position;
                 transform.Translate(2.0f, 0.0f, 0.0f);
 
                 if (name == "Prefab_Tiny_Niklas")
                 {
-                    DialogBox.Instance.DoDialog(DialogData.dialogTinyNiklasEndMsg, v, false);
+                    DialogBox.Instance.DoDialog(DialogData.dialogTinyNiklasEndMsg, dialogPosition, false);
                 }
                 else if (name == "Prefab_Tiny_Edgar")
                 {
-                    DialogBox.Instance.DoDialog(DialogData.dialogTinyEdgarEndMsg, v, false);
+                    DialogBox.Instance.DoDialog(DialogData.dialogTinyEdgarEndMsg, dialogPosition, false);
                 }
                 else if (name == "Prefab_Tiny_Cayhille")
                 {
-                    DialogBox.Instance.DoDialog(DialogData.dialogTinyCayhilleEndMsg, v, true);
+                    DialogBox.Instance.DoDialog(DialogData.dialogTinyCayhilleEndMsg, dialogPosition, true);
                 }
             }
             else if (!DialogBox.Instance.isActive)
@@ -751,50 +751,50 @@ public class EnemyController : Enemy
         }
 
         Vector3 speedDirection = new Vector3(moveController.movementDirection.x, 0.0f, moveController.movementDirection.z);
-        float dotProduct = Vector3.Dot(myTransform.forward, speedDirection);
-        float dotProduct2 = Vector3.Dot(myTransform.right, speedDirection);
-        float dir = dotProduct >= 0.0f ? 1 : -1;
-        float dir2 = dotProduct2 >= 0.0f ? 1 : -1;
-        float dotAbs = Mathf.Abs(dotProduct);
-        float dotAbs2 = Mathf.Abs(dotProduct2);
-        if (dotAbs >= dotAbs2)
+        float forwardAmt = Vector3.Dot(myTransform.forward, speedDirection);
+        float strafeAmt = Vector3.Dot(myTransform.right, speedDirection);
+        float forwardMult = forwardAmt >= 0.0f ? 1 : -1;
+        float strafeMult = strafeAmt >= 0.0f ? 1 : -1;
+        float forwardValue = Mathf.Abs(forwardAmt);
+        float strafeValue = Mathf.Abs(strafeAmt);
+        if (forwardValue >= strafeValue)
         {
-            dotAbs += dotAbs2;
-            dotAbs2 = 0.0f;
+            forwardValue += strafeValue;
+            strafeValue = 0.0f;
         }
-        dotAbs = Mathf.Clamp01(dotAbs);
-        dotAbs *= moveController.currentSpeed;
+        forwardValue = Mathf.Clamp01(forwardValue);
+        forwardValue *= moveController.currentSpeed;
         float runWeight;
-        if (dotAbs > walkSpeed)
+        if (forwardValue > walkSpeed)
         {
-            runWeight = Mathf.Clamp01(dotAbs / runSpeed);
+            runWeight = Mathf.Clamp01(forwardValue / runSpeed);
         }
         else
         {
             runWeight = 0.0f;
         }
-        float runTime = dotAbs / runSpeed / scale;
-        float walkWeight = Mathf.Clamp01(dotAbs / walkSpeed);
-		float walkTime = dotAbs / walkSpeed / scale;
+        float runTime = forwardValue / runSpeed / scale;
+        float walkWeight = Mathf.Clamp01(forwardValue / walkSpeed);
+		float walkTime = forwardValue / walkSpeed / scale;
         if (runAnim != null)
         {
             walkWeight -= runWeight;
             runAnim.weight = runWeight;
-            runAnim.speed = runTime * dir;
+            runAnim.speed = runTime * forwardMult;
         }
         else
         {
             runWeight = 0.0f;
         }
         walkAnim.weight = walkWeight;
-        walkAnim.speed = walkTime * dir;
+        walkAnim.speed = walkTime * forwardMult;
         float strafeWeight = 0.0f;
         if (strafeLeftAnim != null && strafeRightAnim != null)
         {
-            if (dotAbs2 > 0.0f)
+            if (strafeValue > 0.0f)
             {
-                strafeWeight = Mathf.Clamp01(0.2f + dotAbs2 / strafeSpeed);
-                if (dir2 > 0.0f)
+                strafeWeight = Mathf.Clamp01(0.2f + strafeValue / strafeSpeed);
+                if (strafeMult > 0.0f)
                 {
                     strafeLeftAnim.weight = 0.0f;
                     strafeRightAnim.weight = strafeWeight;
@@ -1048,8 +1048,8 @@ public class EnemyController : Enemy
                 pos.x += Random.Range(-1, 1);
                 pos.z += Random.Range(-1, 1);
                 
-                int rand = Random.Range(1, 3);
-                while (rand-- > 0)
+                int count = Random.Range(1, 3);
+                while (count-- > 0)
                 {
                     GameObject item = Instantiate(items[Random.Range(0, items.Length)], pos, myTransform.rotation) as GameObject;
                     item.rigidbody.AddForce(new Vector3(0.0f, Random.Range(500, 2200), 0.0f));

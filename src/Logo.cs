@@ -11,13 +11,13 @@ public class Logo : MonoBehaviour {
 	float LGheight;
 	float px;
 	float py;
-	Color color = new Color (1, 1, 1, 0);
-	Color color2 = new Color(1,1,1,1);
+	Color transparent = new Color (1, 1, 1, 0);
+	Color opaque = new Color(1,1,1,1);
 	
 	void Awake(){
 		
 		logo.texture = texs[0];
-		logo.color = new Color (1, 1, 1, 0);
+		logo.color = transparent;
 		SCwidth = Screen.width;
 		SCheight = Screen.height;
 		LGwidth = SCwidth/3*2;
@@ -32,9 +32,9 @@ public class Logo : MonoBehaviour {
 		
 		
 		logo.texture = texs[1];
-		StartCoroutine (Fade (color, color2, 0.01f));
+		StartCoroutine (Fade (transparent, opaque, 0.01f));
 		yield return new WaitForSeconds (2f);
-		StartCoroutine (Fade (color2, color, 0.1f));
+		StartCoroutine (Fade (opaque, transparent, 0.1f));
 		yield return new WaitForSeconds (2f);
 		
 		Application.LoadLevel (1);

@@ -269,17 +269,17 @@ public class PlayerCamera : MonoBehaviour
             }
             else
             {
-                RaycastHit hit2;
-                Ray afds;
+                RaycastHit touchHit;
+                Ray touchRay;
                 Debug.LogError("Find is 3       !!!!");
                 for (int i = 0; i < Input.touchCount; i++)
                 {
                     if (Input.GetTouch(i).phase == TouchPhase.Began)
                     {
-                        afds = Camera.main.ScreenPointToRay(Input.GetTouch(i).position);
-                        if (Physics.Raycast(afds, out hit2, 500) && hit2.collider.transform.tag == "Enemy")
+                        touchRay = Camera.main.ScreenPointToRay(Input.GetTouch(i).position);
+                        if (Physics.Raycast(touchRay, out touchHit, 500) && touchHit.collider.transform.tag == "Enemy")
                         {
-                            lockedTarget = hit2.collider.gameObject;
+                            lockedTarget = touchHit.collider.gameObject;
                             break;
                         }
                     }
